@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class GetEndTime : MonoBehaviour
+{
+    public SpriteRenderer sprender;
+    public HomePreview homePreview;
+    private Material changeMat;
+
+    void Start()
+    {
+        sprender = transform.GetComponent<SpriteRenderer>();
+    }
+
+    void Update()
+    {
+        if (sprender != null)
+        {
+            Sprite currentSprite = sprender.sprite;
+            // This logs the current sprite on every frame while a SpriteRenderer is present.
+            Debug.Log(currentSprite);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using MrJson.Encode;
+
+/// <summary>
+/// Has no behaviour yet.
+/// </summary>
+public class GetGifData : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}
