@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Jalnetro.Characters;
 using Jalnetro.Resources;
-using Dispatch;
 using UnityEngine;
 
 public class AssembleJalnetroSlamCharacter : MonoBehaviour {

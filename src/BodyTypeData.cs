@@ -4,7 +4,6 @@ using Jalnetro.Resources;
 using Jalnetro.Characters;
 using Utils;
 using Jalnetro.NetWork;
-using Jalnetro.Resources.Tweens;
 
 /// <summary>
 /// Data for one body-type item: its asset, target character and colour, plus a callback when it has

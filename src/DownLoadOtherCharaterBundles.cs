@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Jalnetro.Resources;
 using Jalnetro.NetWork;
 using UnityEngine;
-using MrJson.Encode;
 
 public class DownLoadOtherCharaterBundles : MonoBehaviour
 {

@@ -39,7 +39,7 @@ public class FeatureTypeInit : MonoBehaviour
         Debug.Log("sex:" + CharacterProfile.instance.sex);
         string sex;
         // The server expects "0" for Boy and "1" for every other sex.
-        if (CharacterProfile.instance.sex == CharacterProfile.CharacterSex.Boy)
+        if (CharacterProfile.instance.sex == Sex.male)
         {
             sex = "0";
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MrJson.Encode;
 
 /// <summary>
 /// Has no behaviour yet.

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Collections;
 using Utils;
 using UnityEngine;
-using Jalnetro.Controls;
 using Jalnetro.Characters;
 using Jalnetro.Resources;
 using LitJson;
-using MrJson.Encode;
 namespace Jalnetro.GIF
 {
     /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System;
 using System.IO;
-using Jalnetro.Utils;
 using System.Collections.Generic;
 using Utils.AssetManagement;
 using Utils;
