@@ -14,7 +14,7 @@ namespace Example
 
         public static void Set(string name, string value) { host_set(name, value); }
 
-        /// <summary>The `native: ...` lines since the last call, without the prefix.</summary>
+        /// <summary>The `native: ...` lines since the last call.</summary>
         public static string[] Calls()
         {
             return (host_calls() ?? "").Split('\n', StringSplitOptions.RemoveEmptyEntries);

@@ -43,7 +43,7 @@ namespace Example
             {
                 SceneAttribute scene = m.GetCustomAttribute<SceneAttribute>();
                 if (scene != null) Host.RegisterScene(scene.name, () => m.Invoke(null, null));
-                if (m.IsDefined(typeof(BundlesAttribute))) m.Invoke(null, null);
+                if (m.IsDefined(typeof(BundlesAttribute))) Host.Build(() => m.Invoke(null, null));
             }
         }
 
@@ -64,7 +64,8 @@ namespace Example
                     NativeHost.Set(w[1], rest ?? "");
                     break;
                 case "frames":
-                    Host.RunFrames(int.Parse(w[1]));
+                    // 1 ms a frame, as the tests' RunUntil, so that server replies arrive while frames run.
+                    for (int i = int.Parse(w[1]); i > 0; i--) { Host.RunFrame(); System.Threading.Thread.Sleep(1); }
                     break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
@@ -78,6 +79,12 @@ namespace Example
                     break;
                 case "toggle":
                     Find(w[1]).GetComponent<UnityEngine.UI.Toggle>().isOn = w[2] == "on";
+                    break;
+                case "screen":
+                    // The device: `screen <width> <height> [platform]`, e.g. `screen 1125 2436 IPhonePlayer`.
+                    Screen.width = int.Parse(w[1]);
+                    Screen.height = int.Parse(w[2]);
+                    if (w.Length > 3) Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), w[3], true);
                     break;
                 case "show":
                     Console.Write(Show.Describe(Find(w[1])));
@@ -123,6 +130,7 @@ namespace Example
 
         private static object Convert(string text, Type t, string method)
         {
+            if (text == "null") return null;
             if (t == typeof(string)) return text == "-" ? "" : text;
             if (t == typeof(GameObject)) return Find(text);
             if (typeof(Component).IsAssignableFrom(t)) return Find(text).GetComponent(t);
@@ -133,8 +141,11 @@ namespace Example
             }
             if (t == typeof(Dictionary<string, string>))
                 return LitJson.JsonMapper.ToObject<Dictionary<string, string>>(text);
+            if (text.StartsWith("{")) return LitJson.JsonMapper.ToObject(text, t);
             if (typeof(Delegate).IsAssignableFrom(t)) return Callback(t, method);
             if (t.IsEnum) return Enum.Parse(t, text, true);
+            if (t == typeof(Color32[])) // "r,g,b,a;r,g,b,a..."
+                return text.Split(';').Select(c => c.Split(',').Select(byte.Parse).ToArray()).Select(b => new Color32(b[0], b[1], b[2], b[3])).ToArray();
             return System.Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
         }
 

@@ -21,7 +21,7 @@ namespace Example
             sb.AppendLine(go.name + ": active " + go.activeSelf + (go.activeInHierarchy ? "" : " (inactive in hierarchy)")
                 + ", position " + t.position + ", local " + t.localPosition + ", euler " + t.eulerAngles + ", scale " + t.localScale
                 + (t.parent != null ? ", parent " + t.parent.name : ""));
-            foreach (Component c in go.GetComponents<Component>().Where(c => !(c is Transform)))
+            foreach (Component c in go.GetComponents<Component>().Where(c => !(c is Transform) || c is RectTransform))
             {
                 sb.Append("  " + c.GetType().Name);
                 foreach (string name in VALUES)
@@ -40,7 +40,9 @@ namespace Example
         private static string Format(object v)
         {
             if (v is Texture tex && tex) return "'" + tex.name + "' " + tex.width + "x" + tex.height;
-            if (v is Material mat && mat) return "'" + mat.name + "' color " + mat.color;
+            if (v is Material mat && mat)
+                return "'" + mat.name + "' color " + mat.color + string.Concat(new[] { "_MainTex", "_EyeMakeup" }
+                    .Where(n => mat.GetTexture(n) != null).Select(n => " " + n + " '" + mat.GetTexture(n).name + "'"));
             if (v is Object o) return o ? "'" + o.name + "'" : "none";
             return v == null ? "null" : "'" + v + "'";
         }

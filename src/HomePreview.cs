@@ -166,7 +166,7 @@ public class HomePreview : MonoBehaviour
             startingPositions = new Vector3[ControllableObjects.Length];
             startingRotations = new Vector3[ControllableObjects.Length];
 
-            if (!UseScreenAnimation)
+            if (UseScreenAnimation)
             {
                 StartCoroutine(showScreenAnimations());
             }

@@ -13,18 +13,37 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object[]> sRegistry = new Dictionary<string, Object[]>();
         private static readonly Dictionary<string, AssetBundle> sLoaded = new Dictionary<string, AssetBundle>();
+        // What each bundle file holds, kept apart: an asset destroyed after loading loads again from it.
+        private static readonly Dictionary<Object[], Object[]> sFiles = new Dictionary<Object[], Object[]>();
 
         private Object[] mAssets;
 
         private AssetBundle() { }
 
         /// <summary>Stand-in only: a file of this name, at any path, loads as a bundle holding these assets.</summary>
-        public static void Register(string fileName, params Object[] assets) { sRegistry[fileName] = assets; }
+        public static void Register(string fileName, params Object[] assets)
+        {
+            sRegistry[fileName] = assets;
+            sFiles[assets] = assets.Select(Copy).ToArray();
+        }
+
+        private static Object Copy(Object asset)
+        {
+            Object copy = null;
+            Host.Build(() =>
+            {
+                copy = Cloner.Clone(asset, null, false);
+                if (copy is GameObject go) Host.MakeAsset(go);
+            });
+            copy.name = asset.name;
+            return copy;
+        }
 
         internal static void ClearRegistry()
         {
             sRegistry.Clear();
             sLoaded.Clear();
+            sFiles.Clear();
         }
 
         /// <summary>Null when the file is missing, is no registered bundle, or its bundle is already loaded.</summary>
@@ -46,9 +65,14 @@ namespace UnityEngine
             return bundle;
         }
 
+        /// <summary>An asset destroyed since it was loaded (DestroyImmediate(asset, true)) loads again, as Unity
+        /// reads it again from the bundle file.</summary>
         public Object LoadAsset(string name)
         {
-            return mAssets.FirstOrDefault(a => a != null && string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase));
+            int i = Array.FindIndex(mAssets, a => !ReferenceEquals(a, null) && string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase));
+            if (i < 0) return null;
+            if (mAssets[i] == null) mAssets[i] = Copy(sFiles[mAssets][i]);
+            return mAssets[i];
         }
 
         /// <summary>The registered assets stay alive (they stand for what the bundle file holds).</summary>

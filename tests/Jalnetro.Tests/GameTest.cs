@@ -26,6 +26,21 @@ namespace Jalnetro.Tests
             try { Directory.Delete(data, true); } catch (IOException) { }
         }
 
+        private static Server sServer;
+
+        /// <summary>The server stand-in, started once in-process on a free port; the game's setting points at it.</summary>
+        protected static void StartServer()
+        {
+            if (sServer != null) return;
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            sServer = new Server();
+            sServer.Start(port, Path.Combine(AppContext.BaseDirectory, "data"));
+            Jalnetro.NetWork.JalneTroInterface.SERVER_URL = "http://127.0.0.1:" + port + "/";
+        }
+
         /// <summary>Runs frames until the condition holds; false when it never does.</summary>
         protected static bool RunUntil(Func<bool> condition, int maxFrames = 600)
         {

@@ -1,14 +1,16 @@
 using Jalnetro.Characters;
 using Jalnetro.Resources;
+using Jalnetro.UI.Setup;
 using UnityEngine;
+using Utils.AssetManagement;
 
 namespace Jalnetro.UI
 {
     /// <summary>
-    /// A suit in the clothes panel: choosing it dresses the user character in the suit's top,
-    /// bottom and shoes.
+    /// A suit in the clothes panel, listed by a FeatureItemGrid of the suit type: choosing it
+    /// dresses the user character in the suit's top, bottom and shoes.
     /// </summary>
-    public class ClothesSuitToggle : ThumbnailToggle
+    public class ClothesSuitToggle : FeatureItemToggle
     {
         /// <summary>
         /// The asset ID of the chosen suit; null when none was chosen.
@@ -29,7 +31,7 @@ namespace Jalnetro.UI
 
             selectedSuit = assetID;
 
-            var task = ResourceManager.instance.LoadAsset(assetID);
+            LoadTask task = ResourceManager.instance.LoadAsset(assetID);
             ClothesSuitAsset suit = (task != null && task.success) ? task.instance as ClothesSuitAsset : null;
             if (suit == null)
             {
@@ -37,9 +39,32 @@ namespace Jalnetro.UI
                 return;
             }
 
-            Character.user.UpdateAsset(AssetType.top, suit.topAssetID);
-            Character.user.UpdateAsset(AssetType.bottom, suit.bottomAssetID);
-            Character.user.UpdateAsset(AssetType.shoe, suit.shoeAssetID);
+            Wear(AssetType.top, suit.topAssetID);
+            Wear(AssetType.bottom, suit.bottomAssetID);
+            Wear(AssetType.shoe, suit.shoeAssetID);
+        }
+
+        /// <summary>
+        /// Puts a part of the suit on now when it is local, else once it has downloaded, unless
+        /// another suit has been chosen meanwhile.
+        /// </summary>
+        private void Wear(AssetType part, string partAssetID)
+        {
+            string suitID = assetID;
+            DownloadTask task = AssetDownloader.instance.DownloadAsset(partAssetID, 0);
+            if (task == null)
+            {
+                Character.user.UpdateAsset(part, partAssetID);
+                return;
+            }
+
+            task.onDownloadComplete += (sender, success) =>
+            {
+                if (success && selectedSuit == suitID)
+                {
+                    Character.user.UpdateAsset(part, partAssetID);
+                }
+            };
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalnetro.Resources;
@@ -13,6 +14,8 @@ namespace Jalnetro.UI
     public class ThumbnailToggle : Icon
     {
         private const string THUMBNAIL_PATH = "ui/thumbnail/";
+        // After the thumbnails (priority 0), which the grid shows first.
+        private const int ASSET_PRIORITY = 1;
 
         /// <summary>
         /// The asset this thumbnail stands for: thumbnail "ui/thumbnail/&lt;type&gt;/&lt;name&gt;"
@@ -24,12 +27,15 @@ namespace Jalnetro.UI
         protected Toggle mToggle;
 
         /// <summary>
-        /// Joins the group and is switched on when IsSelected(), before the listener is added,
-        /// so the pre-selection does not apply the asset again.
+        /// Takes the name of its thumbnail. A toggle joins the group, is switched on when
+        /// IsSelected(), before the listener is added, so the pre-selection does not apply the
+        /// asset again, and downloads its asset when it is not local, so that choosing it can
+        /// load it.
         /// </summary>
         public override void Setup(string iconAssetID, ToggleGroup parent, Queue<Icon> loadQueue)
         {
             assetID = GetAssetID(iconAssetID);
+            name = Path.GetFileName(iconAssetID);
             base.Setup(iconAssetID, parent, loadQueue);
 
             mToggle = GetComponent<Toggle>();
@@ -38,6 +44,8 @@ namespace Jalnetro.UI
                 mToggle.group = parent;
                 mToggle.isOn = IsSelected();
                 mToggle.onValueChanged.AddListener(OnValueChanged);
+
+                AssetDownloader.instance.DownloadAsset(assetID, ASSET_PRIORITY);
             }
         }
 

@@ -15,7 +15,7 @@ namespace Utils.AssetManagement
     /// </summary>
     public class AssetDownloader : MonoSingleton<AssetDownloader>
     {
-        public const int DEFAULT_PRIORITY = 0;
+        private const int DEFAULT_PRIORITY = 0;
         private const int MAX_DOWNLOADS = 3;
         private const float RETRY_DELAY = 1;
         private const float MANIFEST_RETRY_DELAY = 3;
@@ -26,7 +26,8 @@ namespace Utils.AssetManagement
         }
 
         /// <summary>
-        /// Raised once the manifest is in, with true when its version differs from the local one.
+        /// Raised once the manifest is in, with true when its version differs from the local one
+        /// or it lists assets to download (the thumbnail lists then differ from those made before).
         /// </summary>
         public ManifestEvent onManifestDownloaded = new ManifestEvent();
 
@@ -68,7 +69,7 @@ namespace Utils.AssetManagement
                 }
             }
 
-            bool updated = local.version != remote.version;
+            bool updated = local.version != remote.version || mTasks.Count > 0;
             local.extraInfo = string.IsNullOrEmpty(local.extraInfo) ? remote.extraInfo : AssetManifestExtraData.UpdateManifestExtra(local.extraInfo, remote.extraInfo);
             local.version = remote.version;
             AssetLoader.instance.SaveManifest();

@@ -10,7 +10,7 @@ namespace Utils.AssetManagement
     /// </summary>
     public class AssetLoader : MonoSingleton<AssetLoader>
     {
-        public const string MANIFEST_FILE = "manifest.json";
+        private const string MANIFEST_FILE = "manifest.json";
         private const string ASSET_FOLDER = "Assets";
 
         private AssetManifest mManifest;

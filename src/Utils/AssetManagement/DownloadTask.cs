@@ -7,7 +7,7 @@ namespace Utils.AssetManagement
     /// </summary>
     public class DownloadTask
     {
-        public const int DEFAULT_RETRY_COUNT = 3;
+        private const int DEFAULT_RETRY_COUNT = 3;
 
         public delegate void CompleteHandler(DownloadTask sender, bool success);
 

@@ -29,6 +29,11 @@ namespace Jalnetro.UI.Setup
                 // throw.
                 character = GameObject.Find("Feature Selection Anchor").GetComponentInChildren<Character>();
             }
+
+            if (isOn)
+            {
+                character.UpdateAsset(FeatureToggle.selectedFeature.bodyPart, assetID);
+            }
         }
     }
 }

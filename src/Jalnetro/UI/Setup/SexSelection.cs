@@ -1,6 +1,7 @@
 using System.Collections;
 using Jalnetro.Resources;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Jalnetro.UI.Setup
 {
@@ -57,6 +58,7 @@ namespace Jalnetro.UI.Setup
         private IEnumerator LoadFeatureSelectionScene()
         {
             yield return null;
+            SceneManager.LoadScene("FeatureSelection");
         }
 
         public void BackToNative() {
@@ -65,7 +67,7 @@ namespace Jalnetro.UI.Setup
             // TopBar reads 0 as editing an existing character, so its Back cancels and its OK
             // saves at once.
             PlayerPrefs.SetInt("RESET_CHAR", 0);        // 不改变人物形象
-            
+            HomeNative._wantToBack();
             
         }
     }

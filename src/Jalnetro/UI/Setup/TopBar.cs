@@ -48,6 +48,7 @@ namespace Jalnetro.UI.Setup
             
             CharacterSpawner.instance.CreateUser();
             Character.user.transform.SetParent(featureSelectionAnchor, false);
+            currentSelection = featureSelection;
         }
 
         public void OnBack()
@@ -62,9 +63,7 @@ namespace Jalnetro.UI.Setup
                 return;
             }
 
-            // currentSelection starts null and is only set in SelectCloth or this else branch, so
-            // before any panel change Back goes to the else branch and re-shows the feature panel
-            // instead of cancelling.
+            // On the feature panel Back cancels; on the clothes panel it re-shows the feature panel.
             if (currentSelection == featureSelection)
             {
                 CharacterProfile.CancelModification();
