@@ -41,6 +41,7 @@ public class SlmARManager : MonoBehaviour
             }
 
             Plane.SetActive(true);
+            HomeNative._getSlmARModlePosition(out Singleton.GetInstance().slmPosX, out Singleton.GetInstance().slmPosY, out Singleton.GetInstance().slmPosZ);
             float posX = Singleton.GetInstance().slmPosX;
             float posY = Singleton.GetInstance().slmPosY;
             float posZ = Singleton.GetInstance().slmPosZ;

@@ -1,6 +1,7 @@
 // Stand-in for the Kudan AR plug-in: a device stand-in for its markerless (ArbiTrack) floor tracking.
 // The tracker runs from the start; the floor lies FloorDepth below Camera.main, and the anchor stays
-// exactly where ArbiTrackStart put it while tracking.
+// exactly where ArbiTrackStart put it while tracking. Positions given to and taken from the tracker are in its
+// frame, whose x axis is Unity's mirrored (the game negates x before ArbiTrackStart).
 using UnityEngine;
 
 namespace Kudan.AR
@@ -40,6 +41,7 @@ namespace Kudan.AR
             float len = Mathf.Sqrt(f.x * f.x + f.z * f.z);
             Vector3 ahead = len > 0.0001f ? new Vector3(f.x / len, 0f, f.z / len) * FloorDistance : Vector3.zero;
             position = cam.position + ahead + new Vector3(0f, -FloorDepth, 0f);
+            position.x = -position.x;
             orientation = Quaternion.Euler(new Vector3(0f, cam.eulerAngles.y, 0f));
         }
 
@@ -74,7 +76,7 @@ namespace Kudan.AR
                 mTracker = FindObjectOfType<KudanTracker>();
             if (mTracker != null && mTracker.ArbiTrackIsTracking())
             {
-                transform.position = mTracker.anchorPosition;
+                transform.position = new Vector3(-mTracker.anchorPosition.x, mTracker.anchorPosition.y, mTracker.anchorPosition.z);
                 transform.rotation = mTracker.anchorOrientation;
             }
         }
