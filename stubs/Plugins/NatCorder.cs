@@ -1,6 +1,6 @@
-// Stand-in for the NatCorder video recording plug-in. A CameraRecorder renders its camera once a frame
-// into a texture of the video format's size; StopRecording writes the frames to a temporary file and
-// passes its path to the recording callback. Container.GIF gives a real animated GIF (ImageSharp).
+// Stand-in for the NatCorder video recording plug-in. A CameraRecorder renders its camera at the video
+// format's framerate (by Time.time) into a texture of the format's size; StopRecording writes the frames to a
+// temporary file and passes its path to the recording callback. Container.GIF gives a real animated GIF (ImageSharp).
 // Container.MP4 has no encoder here: the .mp4 file holds the frames in a plain form, one text line
 // "RGBA <width> <height> <framerate> <frame count>" and then each frame's RGBA bytes, top row first.
 using System;
@@ -121,12 +121,13 @@ namespace NatCorderU.Core.Timing
 
 namespace NatCorderU.Core.Recorders
 {
-    /// <summary>Records its camera's view each frame into the current NatCorder recording until disposed.</summary>
+    /// <summary>Records its camera's view at the format's framerate into the current NatCorder recording until disposed.</summary>
     public class CameraRecorder : MonoBehaviour, IDisposable
     {
         Camera mCamera;
         RenderTexture mTarget;
         Texture2D mFrame;
+        float mNextTime;
 
         public static CameraRecorder Create(Camera camera, IClock clock)
         {
@@ -135,14 +136,16 @@ namespace NatCorderU.Core.Recorders
             int w = NatCorder.format.width, h = NatCorder.format.height;
             recorder.mTarget = new RenderTexture(w, h, 24);
             recorder.mFrame = new Texture2D(w, h, TextureFormat.RGB24, false);
+            recorder.mNextTime = Time.time;
             return recorder;
         }
 
-        /// <summary>After the cameras have rendered: renders the camera into the format-sized texture and commits it.</summary>
+        /// <summary>After the cameras have rendered, when a frame is due: renders the camera into the format-sized texture and commits it.</summary>
         void OnRenderObject()
         {
-            if (mCamera == null || !NatCorder.IsRecording)
+            if (mCamera == null || !NatCorder.IsRecording || Time.time < mNextTime - 0.001f)
                 return;
+            mNextTime += 1f / NatCorder.format.framerate;
             RenderTexture cameraTarget = mCamera.targetTexture, active = RenderTexture.active;
             mCamera.targetTexture = mTarget;
             mCamera.Render();

@@ -97,7 +97,7 @@ namespace UnityEngine
             Broadcast("FixedUpdate");
             Broadcast("Update");
             StepCoroutines(false);
-            foreach (Timer t in sTimers.Where(t => t.due <= Time.time).ToArray())
+            foreach (Timer t in sTimers.Where(t => t.due <= Time.time + 1e-4f).ToArray())
             {
                 sTimers.Remove(t);
                 if (t.owner is null || !t.owner.mDestroyed) Guard(t.action);
@@ -374,9 +374,10 @@ namespace UnityEngine
                 if (co.owner.mDestroyed) { Finish(co); continue; }
                 if (co.wait is WaitForEndOfFrame != endOfFrame) continue;
                 if (co.startFrame == Time.frameCount && !endOfFrame) continue;
+                // The small margin keeps float time from adding a frame to a wait of whole steps.
                 bool ready = co.wait switch
                 {
-                    WaitForSeconds w => Time.time >= co.resumeTime,
+                    WaitForSeconds w => Time.time + 1e-4f >= co.resumeTime,
                     CustomYieldInstruction c => !c.keepWaiting,
                     Coroutine other => other.done,
                     _ => true,

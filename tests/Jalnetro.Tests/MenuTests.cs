@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Example;
 using UnityEngine;
@@ -135,9 +136,15 @@ namespace Jalnetro.Tests
             RawImage portrait = GameObject.Find("Row1/Head/Portrait").GetComponent<RawImage>();
             Row("Row1").SetTexture(false);
             Row("Row1").SetNewResource("http://host/avatar.png", "user42", "", 10, 5);
-            Host.RunFrames(30);
+            // The sheet's five cells come round in turn, 0.2 s each.
+            var cells = new HashSet<Rect>();
+            for (int i = 0; i < 40; i++)
+            {
+                Host.RunFrame();
+                cells.Add(portrait.uvRect);
+            }
             Assert.Equal("portrait_loading", portrait.texture.name);
-            Assert.Equal(new Rect(0.33333f, 0f, 0.33333f, 0.5f), portrait.uvRect);
+            Assert.Equal(5, cells.Count);
 
             NativeHost.Set("_checkAndDownloadGIFImageWithURL", png);
             // The next poll finds the path, and its 0.1 s wait ends before the file is read.

@@ -328,8 +328,6 @@ namespace Jalnetro.GIF
 				return;
 			}
 			
-			mGifIsGeneratoring = true;
-
             //清除缓存等数据
             mGifGenerator.checkAndClearData();
 
@@ -339,6 +337,7 @@ namespace Jalnetro.GIF
 
             // Clears any earlier recording's objects and bundles before the new one starts.
             StopRecordingDouble();
+			mGifIsGeneratoring = true;
 
             Help.DebugLog("DoubleGifGenerator:---------Start to record gifs..." + tOtherCharacterfile);
 			Dictionary<string,string> tCharaterDictionary = new Dictionary<string, string> ();

@@ -202,13 +202,13 @@ namespace Jalnetro.GIF
                 return;
             }
 
-            mGifIsGeneratoring = true;
             mDoubleGifGenerator.checkAndClearData();
 
             nativeCamera.SetActive(false);
             replayCam.SetActive(false);
 
             StopRecording();
+            mGifIsGeneratoring = true;
 
             Dictionary<string, string> dicComponents = new Dictionary<string, string>();
             Help.JsonToDictionary(dicComponents);

@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using Jalnetro.Characters;
+using Jalnetro.GIF;
+using Jalnetro.Resources;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// The GIF and movie jobs. "gif": "GifGenerator" and "DoubleGifGenerator" (the host's messages), the
+    /// native and replay cameras they switch off, the movie-maker prefab they instantiate, CharacterSpawner
+    /// with the male and female templates, the double-character prefab (PackageScenes') and "ResourceManager"
+    /// (the default profiles CharacterProfile falls back to). "movie": the movie maker itself in the scene, so
+    /// that its "MovieGenerator" and "DoubleMovieGenerator" take their own calls and keys.
+    /// </summary>
+    public static class GifScenes
+    {
+        [Scene("gif")]
+        private static void Gif()
+        {
+            GameObject doubleCharacter = Common();
+            GameObject maker = Art.Prefab(MovieMaker(doubleCharacter));
+            GameObject nativeCamera = CameraObject("NativeCamera"), replayCamera = CameraObject("ReplayCamera");
+
+            var gif = new GameObject("GifGenerator").AddComponent<GifGenerator>();
+            var doubleGif = new GameObject("DoubleGifGenerator").AddComponent<DoubleGifGenerator>();
+            gif.mDoubleGifGenerator = doubleGif;
+            gif.nativeCamera = nativeCamera;
+            gif.replayCam = replayCamera;
+            gif.mMP4MakerPrefab = maker;
+            doubleGif.mGifGenerator = gif;
+            doubleGif.nativeCamera = nativeCamera;
+            doubleGif.replayCam = replayCamera;
+            doubleGif.mMP4MakerPrefab = maker;
+            doubleGif.doubleCharacterPre = doubleCharacter;
+        }
+
+        [Scene("movie")]
+        private static void Movie()
+        {
+            MovieMaker(Common());
+        }
+
+        /// <summary>ResourceManager, CharacterSpawner with both templates, and the double-character prefab.</summary>
+        private static GameObject Common()
+        {
+            new GameObject("ResourceManager").AddComponent<ResourceManager>().defaultProfiles = new[]
+            {
+                Profile("Default Profile Male"), Profile("Default Profile Female")
+            };
+            var spawner = new GameObject("CharacterSpawner").AddComponent<CharacterSpawner>();
+            // The user templates: InitAssembleCharacter for their sex.
+            Set(spawner, "maleTemplatePrefab", Art.Prefab(PackageScenes.Mine(Sex.male)).GetComponent<Character>());
+            Set(spawner, "femaleTemplatePrefab", Art.Prefab(PackageScenes.Mine(Sex.female)).GetComponent<Character>());
+            return Art.Prefab(PackageScenes.DoubleCharacter().gameObject);
+        }
+
+        /// <summary>
+        /// The movie maker: the 1:1 and 16:9 views (RawImages on a canvas), the movie camera that NatCorder
+        /// records, and "MovieGenerator" and "DoubleMovieGenerator" sharing them.
+        /// </summary>
+        private static GameObject MovieMaker(GameObject doubleCharacter)
+        {
+            var root = new GameObject("MovieMaker");
+            GameObject canvas = Art.Child(root.transform, "Canvas");
+            canvas.AddComponent<Canvas>();
+            RawImage square = Art.Child(canvas.transform, "Movie1_1").AddComponent<RawImage>();
+            RawImage tall = Art.Child(canvas.transform, "Movie16_9").AddComponent<RawImage>();
+            GameObject cameraObject = Art.Child(root.transform, "MovieCamera");
+            Camera camera = cameraObject.AddComponent<Camera>();
+            camera.clearFlags = CameraClearFlags.SolidColor;
+            camera.backgroundColor = Color.white;
+
+            var movie = Art.Child(root.transform, "MovieGenerator").AddComponent<MovieGenerator>();
+            movie.movieImage1_1 = square;
+            movie.movieImage16_9 = tall;
+            movie.mObject1_1 = square.gameObject;
+            movie.mObject16_9 = tall.gameObject;
+            movie.movieCamera = camera;
+            var doubleMovie = Art.Child(root.transform, "DoubleMovieGenerator").AddComponent<DoubleMovieGenerator>();
+            doubleMovie.movieImage1_1 = square;
+            doubleMovie.movieImage16_9 = tall;
+            doubleMovie.mObject1_1 = square.gameObject;
+            doubleMovie.mObject16_9 = tall.gameObject;
+            doubleMovie.movieCamera = camera;
+            doubleMovie.doubleCharacterPre = doubleCharacter;
+            return root;
+        }
+
+        private static GameObject CameraObject(string name)
+        {
+            var go = new GameObject(name);
+            go.AddComponent<Camera>();
+            return go;
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        private static TextAsset Profile(string name)
+        {
+            return new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", name + ".json"))) { name = name };
+        }
+    }
+}
