@@ -115,8 +115,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, args));
         }
 
-        public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, routine); }
-
         public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time)
@@ -125,10 +123,6 @@ namespace UnityEngine
         }
 
         public void CancelInvoke(string methodName) { Host.sTimers.RemoveAll(t => t.owner == this && t.method == methodName); }
-
-        public void CancelInvoke() { Host.sTimers.RemoveAll(t => t.owner == this && t.method != null); }
-
-        public bool IsInvoking(string methodName) { return Host.sTimers.Exists(t => t.owner == this && t.method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

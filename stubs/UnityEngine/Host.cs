@@ -116,11 +116,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) Message(mb, "OnApplicationQuit");
         }
 
-        public static void Focus(bool focus)
-        {
-            foreach (MonoBehaviour mb in Live()) Call(mb, "OnApplicationFocus", focus, false);
-        }
-
         /// <summary>Destroys every object and forgets scenes, bundles, timers, input and time (between tests).</summary>
         public static void Reset()
         {
@@ -316,13 +311,13 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a method by name with one argument or none; false when there is no such method.</summary>
-        internal static bool Call(MonoBehaviour mb, string name, object arg, bool startCoroutine = true)
+        internal static bool Call(MonoBehaviour mb, string name, object arg)
         {
             MethodInfo m = FindMethod(mb.GetType(), name, arg);
             if (m == null) return false;
             object result = null;
             Guard(() => result = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null));
-            if (startCoroutine && result is IEnumerator e) StartCoroutine(mb, e);
+            if (result is IEnumerator e) StartCoroutine(mb, e);
             return true;
         }
 

@@ -22,8 +22,6 @@ namespace UnityEngine
 
         internal static int NextId() { return ++sNextId; }
 
-        public int GetInstanceID() { return mId; }
-
         /// <summary>Destroyed objects compare equal to null, as in Unity.</summary>
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.mDestroyed; }
 

@@ -163,8 +163,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { mFloats[name] = value; }
 
-        public float GetFloat(string name) { return mFloats.TryGetValue(name, out float f) ? f : 0f; }
-
         public void SetTexture(string name, Texture value) { mTextures[name] = value; }
 
         public Texture GetTexture(string name) { return mTextures.TryGetValue(name, out Texture t) ? t : null; }

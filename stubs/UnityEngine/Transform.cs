@@ -73,12 +73,6 @@ namespace UnityEngine
 
         private static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-        public void Translate(Vector3 d) { position += rotation * d; }
-
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 
         public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
@@ -147,13 +141,6 @@ namespace UnityEngine
         public int childCount { get { return mChildren.Count; } }
 
         public Transform GetChild(int index) { return mChildren[index]; }
-
-        public void SetAsLastSibling()
-        {
-            if (mParent == null) return;
-            mParent.mChildren.Remove(this);
-            mParent.mChildren.Add(this);
-        }
 
         /// <summary>A direct child by name (inactive ones too), or a path "a/b".</summary>
         public Transform Find(string n)
