@@ -1,4 +1,3 @@
-using System.Reflection;
 using HedgehogTeam.EasyTouch;
 using Jalnetro.AR;
 using Jalnetro.Characters;
@@ -63,14 +62,12 @@ namespace Example
                 camera.AddComponent<KudanTracker>();
                 KudanAdapter adapter = camera.AddComponent<KudanAdapter>();
                 adapter.transDriver = transDriver;
-                Set(adapter, "cameraBG", background.transform);
-                Set(adapter, "plane", floor);
+                Art.Set(adapter, "cameraBG", background.transform);
+                Art.Set(adapter, "plane", floor);
             }
 
             new GameObject("EasyTouch").AddComponent<EasyTouch>();
-            CharacterSpawner spawner = new GameObject("CharacterSpawner").AddComponent<CharacterSpawner>();
-            Set(spawner, "maleTemplatePrefab", Prefab(Avatar(Sex.male, "MaleTemplate")));
-            Set(spawner, "femaleTemplatePrefab", Prefab(Avatar(Sex.female, "FemaleTemplate")));
+            Characters.Spawner(Avatar(Sex.male, "MaleTemplate"), Avatar(Sex.female, "FemaleTemplate"));
             Art.Child(driver.transform, "CharacterController").AddComponent<CharacterController>();
 
             GameObject root = Art.Child(driver.transform, "ARRoot");
@@ -145,7 +142,7 @@ namespace Example
             new GameObject("ScenarioPlayer").AddComponent<ScenarioPlayer>().MyCharacter = mine;
             DoubleScenarioPlayer doublePlayer = new GameObject("DoubleScenarioPlayer").AddComponent<DoubleScenarioPlayer>();
             doublePlayer.arRootObj = root;
-            doublePlayer.doubleCharacterPre = DoubleCharacter();
+            doublePlayer.doubleCharacterPre = Art.Prefab(PackageScenes.DoubleCharacter().gameObject);
             new GameObject("LensHome").AddComponent<LensHome>();
         }
 
@@ -166,61 +163,12 @@ namespace Example
         }
 
         /// <summary>A character template whose centre has a box collider (the drag starts on it).</summary>
-        private static Character Avatar(Sex sex, string name)
+        private static GameObject Avatar(Sex sex, string name)
         {
             Character character = Characters.Template(sex);
             character.name = name;
             character.characterCenter.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 2f, 0.5f);
-            return character;
-        }
-
-        private static T Prefab<T>(T component) where T : Component
-        {
-            Art.Prefab(component.gameObject);
-            return component;
-        }
-
-        /// <summary>
-        /// The double character prefab: AssembleDoubleCharacter with the slots "L_Character" and "R_Character"; the
-        /// self prefabs assemble from the user's JSON, the other prefabs from the JSON given to DoubleARPlay.
-        /// </summary>
-        private static GameObject DoubleCharacter()
-        {
-            var go = new GameObject("DoubleCharacter");
-            AssembleDoubleCharacter assemble = go.AddComponent<AssembleDoubleCharacter>();
-            assemble.L_Character = Art.Child(go.transform, "L_Character").transform;
-            assemble.R_Character = Art.Child(go.transform, "R_Character").transform;
-            assemble.selfPrefab_boy = Self(Sex.male);
-            assemble.selfPrefab_girl = Self(Sex.female);
-            assemble.otherPrefab_boy = Other(Sex.male);
-            assemble.otherPrefab_girl = Other(Sex.female);
-            return Art.Prefab(go);
-        }
-
-        private static GameObject Self(Sex sex)
-        {
-            Character character = Characters.Template(sex);
-            character.name = "Self" + sex;
-            InitAssembleCharacter init = character.gameObject.AddComponent<InitAssembleCharacter>();
-            init._Character = character;
-            init.MysSex = sex;
-            return Art.Prefab(character.gameObject);
-        }
-
-        private static GameObject Other(Sex sex)
-        {
-            Character character = Characters.Template(sex);
-            character.name = "Other" + sex;
-            OtherInitAssembleCharacter init = character.gameObject.AddComponent<OtherInitAssembleCharacter>();
-            init._Character = character;
-            init.MysSex = sex;
-            return Art.Prefab(character.gameObject);
-        }
-
-        /// <summary>A private serialized field, as the scene file sets it.</summary>
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+            return character.gameObject;
         }
     }
 }

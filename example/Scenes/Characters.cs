@@ -46,6 +46,18 @@ namespace Example
             return go;
         }
 
+        /// <summary>A private serialized field, set as the scene file would.</summary>
+        public static void Set(object target, string field, object value)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
+                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new System.ArgumentException(field);
+        }
+
         /// <summary>A mesh asset: a prefab with a SkinnedMeshRenderer (heads, hair, shoes).</summary>
         public static GameObject MeshObject(string name)
         {
@@ -139,10 +151,19 @@ namespace Example
                 Updater<TextureUpdater>(bottom, AssetType.bottom),
                 Part(shoeUpdater, AssetType.shoe),
             };
-            typeof(Character).GetField("body", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(character, body);
+            Art.Set(character, "body", body);
             character.characterCenter = Art.Child(t, "center").transform;
             character.characterCenter.localPosition = new Vector3(0, 1, 0);
             return character;
+        }
+
+        /// <summary>"CharacterSpawner" with the male and female template prefabs.</summary>
+        public static CharacterSpawner Spawner(GameObject male, GameObject female)
+        {
+            var spawner = new GameObject("CharacterSpawner").AddComponent<CharacterSpawner>();
+            Art.Set(spawner, "maleTemplatePrefab", Art.Prefab(male).GetComponent<Character>());
+            Art.Set(spawner, "femaleTemplatePrefab", Art.Prefab(female).GetComponent<Character>());
+            return spawner;
         }
 
         private static T Updater<T>(GameObject go, AssetType part) where T : FeatureUpdater

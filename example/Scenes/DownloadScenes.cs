@@ -14,9 +14,13 @@ namespace Example
     /// </summary>
     public static class DownloadScenes
     {
-        /// <summary>Builds both objects; scenes that load or download assets call it.</summary>
-        public static DownloadManager AssetObjects()
+        /// <summary>
+        /// Builds both objects once, for every scene that loads or downloads assets: they stay across scenes
+        /// (DontDestroyOnLoad), as the ResourceManager keeps the bundles it has loaded.
+        /// </summary>
+        public static void AssetObjects()
         {
+            if (ResourceManager.instance != null) return;
             var resources = new GameObject("ResourceManager");
             resources.AddComponent<AssetLoader>();
             // In the order of Sex: male = 0, female = 1.
@@ -28,7 +32,8 @@ namespace Example
             // AddComponent adds the AssetDownloader that DownloadManager requires.
             DownloadManager manager = new GameObject("DownloadManager").AddComponent<DownloadManager>();
             manager.onManifestUpdated = new UnityEvent();
-            return manager;
+            UnityEngine.Object.DontDestroyOnLoad(resources);
+            UnityEngine.Object.DontDestroyOnLoad(manager);
         }
 
         [Scene("Download")]
@@ -37,7 +42,7 @@ namespace Example
             AssetObjects();
         }
 
-        private static TextAsset Profile(string name)
+        public static TextAsset Profile(string name)
         {
             return new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", name + ".json"))) { name = name };
         }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Jalnetro.Characters;
 using Jalnetro.GIF;
 using Jalnetro.Resources;
@@ -48,12 +46,10 @@ namespace Example
         {
             new GameObject("ResourceManager").AddComponent<ResourceManager>().defaultProfiles = new[]
             {
-                Profile("Default Profile Male"), Profile("Default Profile Female")
+                DownloadScenes.Profile("Default Profile Male"), DownloadScenes.Profile("Default Profile Female")
             };
-            var spawner = new GameObject("CharacterSpawner").AddComponent<CharacterSpawner>();
             // The user templates: InitAssembleCharacter for their sex.
-            Set(spawner, "maleTemplatePrefab", Art.Prefab(PackageScenes.Mine(Sex.male)).GetComponent<Character>());
-            Set(spawner, "femaleTemplatePrefab", Art.Prefab(PackageScenes.Mine(Sex.female)).GetComponent<Character>());
+            Characters.Spawner(PackageScenes.Mine(Sex.male), PackageScenes.Mine(Sex.female));
             return Art.Prefab(PackageScenes.DoubleCharacter().gameObject);
         }
 
@@ -94,16 +90,6 @@ namespace Example
             var go = new GameObject(name);
             go.AddComponent<Camera>();
             return go;
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-        }
-
-        private static TextAsset Profile(string name)
-        {
-            return new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", name + ".json"))) { name = name };
         }
     }
 }

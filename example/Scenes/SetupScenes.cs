@@ -1,12 +1,9 @@
-using System;
-using System.Reflection;
 using Jalnetro.Characters;
 using Jalnetro.Resources;
 using Jalnetro.UI;
 using Jalnetro.UI.Setup;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -30,9 +27,9 @@ namespace Example
         [Scene("SexSelection")]
         private static void SexSelection()
         {
-            AssetObjects();
+            DownloadScenes.AssetObjects();
             var selection = new GameObject("SexSelection", typeof(RectTransform)).AddComponent<SexSelection>();
-            Set(selection, "backButton", Ui("BackButton", selection.transform));
+            Art.Set(selection, "backButton", Ui("BackButton", selection.transform));
             Ui("FemaleButton", selection.transform).AddComponent<Image>();
             Ui("MaleButton", selection.transform).AddComponent<Image>();
         }
@@ -72,12 +69,10 @@ namespace Example
         /// <summary>The two panels, the anchors, the spawner, the version check and the asset objects.</summary>
         private static void Panels(out GameObject features, out GameObject clothes, out Transform featureAnchor, out Transform clothesAnchor)
         {
-            AssetObjects();
+            DownloadScenes.AssetObjects();
             new GameObject("ObjectPool").AddComponent<Utils.ObjectPool>();
             new GameObject("VersionCheck").AddComponent<VersionCheck>();
-            var spawner = new GameObject("CharacterSpawner").AddComponent<CharacterSpawner>();
-            Set(spawner, "maleTemplatePrefab", Art.Prefab(Characters.Template(Sex.male).gameObject).GetComponent<Character>());
-            Set(spawner, "femaleTemplatePrefab", Art.Prefab(Characters.Template(Sex.female).gameObject).GetComponent<Character>());
+            Characters.Spawner(Characters.Template(Sex.male).gameObject, Characters.Template(Sex.female).gameObject);
             featureAnchor = new GameObject("Feature Selection Anchor").transform;
             clothesAnchor = new GameObject("Clothes Selection Anchor").transform;
 
@@ -129,17 +124,6 @@ namespace Example
             clothes.SetActive(false);
         }
 
-        /// <summary>
-        /// The asset objects, built once: they stay loaded across the scenes (DontDestroyOnLoad), as the
-        /// ResourceManager keeps the bundles it has loaded.
-        /// </summary>
-        private static void AssetObjects()
-        {
-            if (ResourceManager.instance != null) return;
-            Object.DontDestroyOnLoad(DownloadScenes.AssetObjects().gameObject);
-            Object.DontDestroyOnLoad(Object.FindObjectOfType<ResourceManager>().gameObject);
-        }
-
         private static FeatureItemGrid Grid(AssetType part, ScrollRect scroll, FeatureItemToggle item, Icon label)
         {
             var grid = Ui("grid_" + part, scroll.transform).AddComponent<FeatureItemGrid>();
@@ -175,8 +159,8 @@ namespace Example
             GameObject go = Ui(typeof(T).Name, null);
             if (toggle) go.AddComponent<Toggle>();
             T icon = go.AddComponent<T>();
-            Set(icon, "rawImage", Art.Child(go.transform, "Thumbnail").AddComponent<RawImage>());
-            Set(icon, "iconDownloadingImage", Art.Child(go.transform, "Downloading").AddComponent<Image>());
+            Art.Set(icon, "rawImage", Art.Child(go.transform, "Thumbnail").AddComponent<RawImage>());
+            Art.Set(icon, "iconDownloadingImage", Art.Child(go.transform, "Downloading").AddComponent<Image>());
             Art.Prefab(go);
             return icon;
         }
@@ -198,17 +182,6 @@ namespace Example
             var go = new GameObject(name, typeof(RectTransform));
             if (parent != null) go.transform.SetParent(parent, false);
             return go;
-        }
-
-        /// <summary>A private serialized field, set as the scene file would.</summary>
-        private static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new ArgumentException(field);
         }
     }
 }

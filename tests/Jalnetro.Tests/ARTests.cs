@@ -203,8 +203,8 @@ namespace Jalnetro.Tests
             Assert.Equal(180f, self.transform.localEulerAngles.y, 3);
             GameObject pair = GameObject.Find("DoubleCharacter(Clone)");
             Assert.Equal(self.transform, pair.transform.parent);
-            Assert.Equal("ar_female_head", Part(GameObject.Find("Selffemale(Clone)"), "head"));
-            Assert.Equal("ar_male_hair", Part(GameObject.Find("Othermale(Clone)"), "hair"));
+            Assert.Equal("ar_female_head", Part(GameObject.Find("L_Character").transform.GetChild(0).gameObject, "head"));
+            Assert.Equal("ar_male_hair", Part(GameObject.Find("R_Character").transform.GetChild(0).gameObject, "hair"));
             float time = Clip(other).time;
             Host.RunFrames(6);
             Assert.Equal(time + 0.2f, Clip(other).time, 2);
