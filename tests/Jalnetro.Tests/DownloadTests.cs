@@ -24,15 +24,7 @@ namespace Jalnetro.Tests
 
         public DownloadTests()
         {
-            // The profile is static game state: each test starts as a fresh install.
-            CharacterProfile.Reset();
             StartServer();
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            CharacterProfile.onSexUpdate = null;
         }
 
         private static string ProfilePath { get { return AssetLoader.assetPath + CharacterProfile.FILE_NAME; } }

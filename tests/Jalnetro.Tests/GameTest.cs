@@ -18,11 +18,15 @@ namespace Jalnetro.Tests
         {
             Program.Start(data);
             NativeHost.Calls();
+            // The profile is static game state: each test starts as a fresh install.
+            Jalnetro.Resources.CharacterProfile.Reset();
         }
 
         public virtual void Dispose()
         {
             Host.Reset();
+            Jalnetro.Resources.CharacterProfile.onSexUpdate = null;
+            Jalnetro.Resources.CharacterProfile.onAssetUpdate = null;
             try { Directory.Delete(data, true); } catch (IOException) { }
         }
 

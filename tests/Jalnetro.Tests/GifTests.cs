@@ -52,12 +52,6 @@ namespace Jalnetro.Tests
             Host.RunFrame();
         }
 
-        public override void Dispose()
-        {
-            base.Dispose();
-            CharacterProfile.onSexUpdate = null;
-        }
-
         /// <summary>The host's scenario (a bundle path) and save folder (or .gif path) under the data folder.</summary>
         private string Answer(string scenario, string save)
         {

@@ -23,16 +23,12 @@ namespace Jalnetro.Tests
 
         public SetupTests()
         {
-            // The profile is static game state: each test starts as a fresh install.
-            CharacterProfile.Reset();
             StartServer();
         }
 
         public override void Dispose()
         {
             base.Dispose();
-            CharacterProfile.onSexUpdate = null;
-            CharacterProfile.onAssetUpdate = null;
             FeatureToggle.onSelectionUpdate.RemoveAllListeners();
             SkinColorItemGrid.onEnable.RemoveAllListeners();
             SkinColorItemGrid.onDisable.RemoveAllListeners();
