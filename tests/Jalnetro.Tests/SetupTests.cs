@@ -124,9 +124,7 @@ namespace Jalnetro.Tests
             Assert.Equal("hair_ponytail", Mesh("hair"));
             Assert.Equal(PONYTAIL, CharacterProfile.instance.GetSelectedFeature(AssetType.hair).assetID);
 
-            // The part's colours, as the strip shows them: choosing one recolours the part.
-            Color32[] colors = AssetExtraData.Create(PONYTAIL).colors;
-            Program.Find("FeatureItemColorGrid").GetComponent<FeatureItemColorGrid>().CreateColorWithColors(colors);
+            // The strip shows the asset's own colours: choosing one recolours the part.
             Assert.True(Program.Find("ColorBackground").activeSelf);
             Host.RunFrame();
             Toggle("150,30,60").isOn = true;
@@ -265,7 +263,10 @@ namespace Jalnetro.Tests
             Assert.True(Toggle("hair_ponytail").isOn);
             Assert.False(Toggle("hair_bob").isOn);
             WaitLocal(PONYTAIL);
-            Program.Find("FeatureItemColorGrid").GetComponent<FeatureItemColorGrid>().CreateColorWithColors(AssetExtraData.Create(PONYTAIL).colors);
+            // Back on the hair tab once its asset is local, the strip shows the asset's own colours.
+            Toggle("tab_head").isOn = true;
+            Toggle("tab_hair").isOn = true;
+            Host.RunFrame();
             Assert.True(Toggle("150,30,60").isOn);
             Assert.False(Toggle("90,56,37").isOn);
             Toggle("tab_skin").isOn = true;

@@ -51,12 +51,12 @@ namespace Jalnetro.UI.Setup
         }
 
         /// <summary>
-        /// Intentionally empty override, so Cleanup, CreateCommonColorToggles and
-        /// CreateAssetColorToggles build nothing here; only CreateColorWithColors reaches the base
-        /// builder.
+        /// Cleanup, CreateCommonColorToggles and CreateAssetColorToggles build the strip through
+        /// CreateColorWithColors, which also shows or hides its background.
         /// </summary>
         protected override void CreateColorToggles(Color32[] colors)
         {
+            CreateColorWithColors(colors);
         }
 
         private void Cleanup()
