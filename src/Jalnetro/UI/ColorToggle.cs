@@ -22,7 +22,7 @@ namespace Jalnetro.UI
             name = c.r + "," + c.g + "," + c.b;
 
             mToggle = GetComponent<Toggle>();
-            mImage = GetComponentInChildren<Image>();
+            mImage = GetComponentInChildren<Image>(true);
             mImage.color = color;
 
             mToggle.group = parent;
