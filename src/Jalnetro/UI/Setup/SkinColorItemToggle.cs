@@ -28,7 +28,7 @@ namespace Jalnetro.UI.Setup
                 return;
             }
 
-			Character.user.ChangSkinColor(mColor);
+			Character.user.UpdateColor(AssetType.head, mColor);
         }
     }
 }
