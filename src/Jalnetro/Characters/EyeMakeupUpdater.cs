@@ -29,8 +29,23 @@ namespace Jalnetro.Characters
             }
         }
 
+        /// <summary>
+        /// Runs when the makeup loads and when the eye shape changes; does nothing until both are
+        /// loaded.
+        /// </summary>
         private void UpdateEyeMakeup()
         {
+            if (eyeMakeupAsset == null || eyeShapeUpdater.eyeShapeAsset == null)
+            {
+                return;
+            }
+            var eyeshape = GetMeshWithName();
+            if (eyeshape == null)
+            {
+                Debug.LogError("Eyeshape is missing!");
+                return;
+            }
+            eyeshape.sharedMaterial.SetTexture(TEXTURE_NAME, eyeMakeupAsset.textures[eyeShapeUpdater.eyeShapeAsset.index]);
         }
  
         public override bool UpdateColor(Color color)

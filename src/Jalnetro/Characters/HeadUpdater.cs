@@ -51,6 +51,25 @@ namespace Jalnetro.Characters
 
         protected override void OnLoadComplete(LoadTask sender, bool success)
         {
+            base.OnLoadComplete(sender, success);
+            if (!success)
+            {
+                return;
+            }
+
+            // Only the mesh of the loaded prefab is copied across, as in UpdateMesh.
+            GameObject obj = sender.instance as GameObject;
+            if (obj != null)
+            {
+                SkinnedMeshRenderer skinnedMeshRenderer = obj.GetComponent<SkinnedMeshRenderer>();
+                if (skinnedMeshRenderer == null)
+                {
+                    Debug.LogError("No SkinnedMeshRenderer component on " + obj.name);
+                    return;
+                }
+                mMeshRenderer.sharedMesh = skinnedMeshRenderer.sharedMesh;
+                updating = false;
+            }
         }
 
         AssetBundle lastMeshAb;
