@@ -3,6 +3,7 @@ using Jalnetro.GIF;
 using Jalnetro.Resources;
 using UnityEngine;
 using UnityEngine.UI;
+using Utils.AssetManagement;
 
 namespace Example
 {
@@ -10,7 +11,8 @@ namespace Example
     /// The GIF and movie jobs. "gif": "GifGenerator" and "DoubleGifGenerator" (the host's messages), the
     /// native and replay cameras they switch off, the movie-maker prefab they instantiate, CharacterSpawner
     /// with the male and female templates, the double-character prefab (PackageScenes') and "ResourceManager"
-    /// (the default profiles CharacterProfile falls back to). "movie": the movie maker itself in the scene, so
+    /// (the default profiles CharacterProfile falls back to, and AssetLoader for the profile's assets that a new
+    /// user is assembled from). "movie": the movie maker itself in the scene, so
     /// that its "MovieGenerator" and "DoubleMovieGenerator" take their own calls and keys.
     /// </summary>
     public static class GifScenes
@@ -41,10 +43,12 @@ namespace Example
             MovieMaker(Common());
         }
 
-        /// <summary>ResourceManager, CharacterSpawner with both templates, and the double-character prefab.</summary>
+        /// <summary>ResourceManager with AssetLoader, CharacterSpawner with both templates, and the double-character prefab.</summary>
         private static GameObject Common()
         {
-            new GameObject("ResourceManager").AddComponent<ResourceManager>().defaultProfiles = new[]
+            var resources = new GameObject("ResourceManager");
+            resources.AddComponent<AssetLoader>();
+            resources.AddComponent<ResourceManager>().defaultProfiles = new[]
             {
                 DownloadScenes.Profile("Default Profile Male"), DownloadScenes.Profile("Default Profile Female")
             };

@@ -76,6 +76,8 @@ namespace Jalnetro.Characters
             {
                 character = Instantiate(prefab);
                 character.index = index;
+                character.features = initFeatures;
+                character.StartCoroutine("Assemble");
             }
             else
             {
