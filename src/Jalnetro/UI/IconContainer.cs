@@ -128,6 +128,7 @@ namespace Jalnetro.UI
 
 		protected void RecreateIcons()
 		{
+			StopAllCoroutines();
 			DestroyIcons();
 			CreateIcons();
 		}
