@@ -15,13 +15,7 @@ public class FeatureTypeInit : MonoBehaviour
     {
         string isChange = PlayerPrefs.GetString(JalneTroInterface.ISCHANGE);
         Debug.Log("isChange:" + PlayerPrefs.GetString(JalneTroInterface.ISCHANGE));
-        // The feature list is requested once, and a second time when ISCHANGE is "1", which builds
-        // the grid twice.
         requestFeatureType();
-        if (isChange.Equals("1"))
-        {
-            requestFeatureType();
-        }
     }
 
     void Start()
