@@ -138,6 +138,51 @@ namespace Jalnetro.Tests
             Host.RunFrame();
             Toggle("141,85,36").isOn = true;
             Assert.Equal((Color)new Color32(141, 85, 36, 255), Part("body").color);
+            // The profile keeps the skin colour as the head's colour.
+            Assert.Equal(new Color32(141, 85, 36, 255), CharacterProfile.instance.GetSelectedFeature(AssetType.head).color);
+        }
+
+        [Fact]
+        public void ChosenHeadAndEyeMakeupShowOnTheCharacter()
+        {
+            ChooseSex("OnClickFemale");
+            WaitLocal("assets/female/head/head_heart");
+            Toggle("head_heart").isOn = true;
+            Assert.Equal("head_heart", Mesh("head"));
+
+            // The makeup waits for an eye shape, then takes the texture for the shape's index.
+            Choose("eyemakeup", "makeup_smoky");
+            Assert.Null(EyeMakeup());
+            Choose("eyeshape", "eye_round");
+            Assert.Equal("makeup_smoky_1", EyeMakeup());
+            Choose("eyemakeup", "makeup_pink");
+            Assert.Equal("makeup_pink_1", EyeMakeup());
+        }
+
+        private static void Choose(string part, string item)
+        {
+            Toggle("tab_" + part).isOn = true;
+            WaitFor(item);
+            WaitLocal("assets/female/" + part + "/" + item);
+            Toggle(item).isOn = true;
+        }
+
+        private static string EyeMakeup()
+        {
+            return Character.user.transform.Find("eyes").GetComponentsInChildren<SkinnedMeshRenderer>()
+                .Single(r => r.sharedMaterial.shader.name == "Jalnetro/Eye").sharedMaterial.GetTexture("_EyeMakeup")?.name;
+        }
+
+        [Fact]
+        public void AGridListsItsThumbnailsOnceWhenTheManifestArrivesAsItOpens()
+        {
+            ChooseSex("OnClickFemale");
+            Toggle("tab_hair").isOn = true;
+            Toggle("tab_head").isOn = true;
+            DownloadManager.instance.onManifestUpdated.Invoke();
+            Host.RunFrame();
+            Host.RunFrame();
+            Assert.Equal(new[] { "head_oval", "head_heart" }, Toggles("grid_head"));
         }
 
         private static string[] Toggles(string grid)
@@ -150,6 +195,8 @@ namespace Jalnetro.Tests
         public void NewCharacterGoesToClothesThenSavesAndReportsTheStatistics()
         {
             ChooseSex("OnClickFemale");
+            // The last feature chosen has its own colours.
+            Choose("hair", "hair_ponytail");
             var topBar = GameObject.Find("TopBar");
             topBar.SendMessage("OnOK", "");
             Assert.True(Program.Find("ClothesPanel").activeSelf && !Program.Find("FeaturePanel").activeSelf);
@@ -165,7 +212,7 @@ namespace Jalnetro.Tests
             topBar.SendMessage("OnOK", "");
             Assert.Equal(new[] { "native: _setUpComplete {\"sex\":\"female\",\"features\":[{\"key\":\"suit\",\"value\":\"suit_party\"},"
                 + "{\"key\":\"head\",\"value\":\"head_oval\"},{\"key\":\"eyeshape\",\"value\":\"eye_almond\"},{\"key\":\"eyelash\",\"value\":\"lash_long\"},"
-                + "{\"key\":\"eyemakeup\",\"value\":\"makeup_pink\"},{\"key\":\"hair\",\"value\":\"hair_bob\"},{\"key\":\"top\",\"value\":\"top_blouse\"}]}" }, Native());
+                + "{\"key\":\"eyemakeup\",\"value\":\"makeup_pink\"},{\"key\":\"hair\",\"value\":\"hair_ponytail\"},{\"key\":\"top\",\"value\":\"top_blouse\"}]}" }, Native());
             Assert.Equal(0, PlayerPrefs.GetInt("RESET_CHAR"));
             Assert.Contains("assets/female/shoe/shoe_red_highheel", File.ReadAllText(ProfilePath));
         }
@@ -233,9 +280,12 @@ namespace Jalnetro.Tests
             // No stored version: changed.
             Assert.True(Wait(() => PlayerPrefs.GetString(Jalnetro.NetWork.JalneTroInterface.ISCHANGE) == "1"));
 
+            // The next visit, with is_change "1" stored, builds the list once.
             PlayerPrefs.SetString("res_version", "1");
             Host.LoadScene("FeatureSelection");
-            Assert.True(Wait(() => PlayerPrefs.GetString(Jalnetro.NetWork.JalneTroInterface.ISCHANGE) == "0"));
+            types = GameObject.Find("FeatureTypeInit").transform;
+            Assert.True(Wait(() => PlayerPrefs.GetString(Jalnetro.NetWork.JalneTroInterface.ISCHANGE) == "0" && types.childCount > 0));
+            Assert.False(RunUntil(() => types.childCount > 5, 200));
         }
 
         [Theory]
@@ -273,8 +323,8 @@ namespace Jalnetro.Tests
             Assert.True(Wait(() => GameObject.Find("241,194,167") != null));
             Assert.True(Toggle("241,194,167").isOn);
             Host.RunFrame();
-            // The pre-selection does not apply the colour again.
-            Assert.Equal(Color.white, Part("body").color);
+            // The edited character wears the saved skin colour.
+            Assert.Equal((Color)new Color32(241, 194, 167, 255), Part("body").color);
 
             GameObject.Find("TopBar").GetComponent<TopBar>().SelectCloth();
             WaitFor("suit_party");
