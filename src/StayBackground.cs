@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Holds the menu theme (textures, sounds, font colour) as scene fields, tells the host when video
-/// recording starts and ends, and keeps a short on-screen log.
+/// recording starts and ends, and shows a short on-screen log.
 /// </summary>
 public class StayBackground : YaSingleMono<StayBackground>
 {
@@ -37,9 +38,11 @@ public class StayBackground : YaSingleMono<StayBackground>
     public AudioClip button02;
 
     /// <summary>
-    /// The on-screen log, oldest line first.
+    /// Shows the on-screen log, oldest line first.
     /// </summary>
-    public List<string> printLines = new List<string>();
+    public Text printText;
+
+    private List<string> printLines = new List<string>();
 
     public void StartRecordingVideo()
     {
@@ -62,6 +65,7 @@ public class StayBackground : YaSingleMono<StayBackground>
         {
             printLines.RemoveAt(0);
         }
+        printText.text = string.Join("\n", printLines);
         Debug.Log(text);
     }
 

@@ -1,18 +1,18 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example
 {
     /// <summary>
-    /// The menu scenes, each with "StayBackground" (the theme: blank 4x4 textures and clips). "menu": the music
-    /// ("SoundController"), the exit button "HomeBtnExit" (children "ExitButton", "ExitDialog" with "Yes" and
-    /// "No"), the page carousel "Carousel" (its "Content" holds eight pages: the four pages A-D at 2-5, with
-    /// copies of C, D before and of A, B after for the loop; "SwipePanel" blocks input while a page moves),
-    /// "PrintTest" (UnityPrintTest), "ClearItem" (its LastTransform "ItemIcons" holds three icons) and
-    /// "ViewRecord" (the record's playback, child "LookBg"; "SavingBox", "ShareDialog"). "record": a game
-    /// being recorded ("Recorder", YaRecordController). "ranking": "RankingController" and the rows "MyRow",
-    /// "Row1" to "Row3" (children "Name", "Score", "Rank", "RankBg", "Frame", "Head" with "Portrait").
+    /// The menu scenes, each with "StayBackground" (the theme: blank 4x4 textures and clips; its child "PrintText"
+    /// shows the on-screen log). "menu": the music ("SoundController"), the exit button "HomeBtnExit" (children
+    /// "ExitButton", "ExitDialog" with "Yes" and "No"), the page carousel "Carousel" (its ScrollRect drags the
+    /// "Content", which holds eight pages: the four pages A-D at 2-5, with copies of C, D before and of A, B after
+    /// for the loop; "SwipePanel" blocks input while a page moves), "PrintTest" (UnityPrintTest), "ClearItem" (its
+    /// LastTransform "ItemIcons" holds three icons) and "ViewRecord" (the record's playback, child "LookBg";
+    /// "SavingBox", "ShareDialog"). "record": a game being recorded ("Recorder", YaRecordController). "ranking":
+    /// "RankingController" and the rows "MyRow", "Row1" to "Row3" (children "Name", "Score", "Rank", "RankBg",
+    /// "Frame", "Head" with "Portrait").
     /// </summary>
     public static class MenuScenes
     {
@@ -92,6 +92,7 @@ namespace Example
             theme.bgm = new AudioClip { name = "menu_bgm" };
             theme.button01 = new AudioClip { name = "button01" };
             theme.button02 = new AudioClip { name = "button02" };
+            theme.printText = Art.Child(theme.transform, "PrintText").AddComponent<Text>();
             return theme;
         }
 
@@ -124,33 +125,7 @@ namespace Example
             YaSwipe swipe = carousel.AddComponent<YaSwipe>();
             swipe.content = (RectTransform)content.transform;
             swipe.panel = Art.Child(carousel.transform, "SwipePanel");
-            carousel.AddComponent<CarouselDrag>().content = swipe.content;
-        }
-    }
-
-    /// <summary>
-    /// The menu's EventSystem and the carousel's ScrollRect (Unity UI), as far as the carousel uses them: a moving
-    /// touch drags the content with the finger and sends the carousel's drag handlers OnDrag with the finger's
-    /// delta; lifting the finger sends OnEndDrag.
-    /// </summary>
-    public class CarouselDrag : MonoBehaviour
-    {
-        public RectTransform content;
-
-        private void Update()
-        {
-            if (Input.touchCount == 0) return;
-            Touch touch = Input.GetTouch(0);
-            var data = new PointerEventData { position = touch.position, delta = touch.deltaPosition };
-            if (touch.phase == TouchPhase.Moved)
-            {
-                content.localPosition += new Vector3(touch.deltaPosition.x, 0, 0);
-                foreach (IDragHandler handler in GetComponents<IDragHandler>()) handler.OnDrag(data);
-            }
-            else if (touch.phase == TouchPhase.Ended)
-            {
-                foreach (IEndDragHandler handler in GetComponents<IEndDragHandler>()) handler.OnEndDrag(data);
-            }
+            carousel.AddComponent<ScrollRect>().content = swipe.content;
         }
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for the Unity engine: UI components (they keep their values; Toggle and ToggleGroup switch as Unity's do).
+// Stand-in for the Unity engine: UI components (they keep their values; Toggle and ToggleGroup switch as Unity's do; ScrollRect drags its content as the EventSystem would).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -101,9 +102,29 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>
+    /// With the EventSystem's part, sideways only: a moving touch drags the content with the finger and sends
+    /// the object's drag handlers OnDrag with the finger's delta; lifting the finger sends OnEndDrag.
+    /// </summary>
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
+
+        private void Update()
+        {
+            if (Input.touchCount == 0) return;
+            Touch touch = Input.GetTouch(0);
+            var data = new PointerEventData { position = touch.position, delta = touch.deltaPosition };
+            if (touch.phase == TouchPhase.Moved)
+            {
+                content.localPosition += new Vector3(touch.deltaPosition.x, 0, 0);
+                foreach (IDragHandler handler in GetComponents<IDragHandler>()) handler.OnDrag(data);
+            }
+            else if (touch.phase == TouchPhase.Ended)
+            {
+                foreach (IEndDragHandler handler in GetComponents<IEndDragHandler>()) handler.OnEndDrag(data);
+            }
+        }
     }
 
     public abstract class LayoutGroup : MonoBehaviour { }

@@ -90,7 +90,7 @@ namespace Jalnetro.Tests
             // A null entry leaves the row and says so on the on-screen log.
             Row("Row1").SetNewResource((RankingInfo)null);
             Assert.Equal("ab******ef", Text("Row1", "Name"));
-            Assert.Equal("SetNewResource null", Object.FindObjectOfType<StayBackground>().printLines[^1]);
+            Assert.EndsWith("SetNewResource null", GameObject.Find("PrintText").GetComponent<Text>().text);
         }
 
         /// <summary>Other users' ranks: medals for 1-3 without a number, "Nk+" from 1000 and "1w+" from 10000.</summary>
@@ -213,7 +213,7 @@ namespace Jalnetro.Tests
             Assert.Equal("exit_no_btn", Program.Find("No").GetComponent<RawImage>().texture.name);
 
             for (int i = 0; i < 2; i++) Program.Run("key Space");
-            Assert.Equal(new[] { "~~~~~~~~~~~~~~0", "~~~~~~~~~~~~~~1" }, theme.printLines);
+            Assert.Equal("~~~~~~~~~~~~~~0\n~~~~~~~~~~~~~~1", GameObject.Find("PrintText").GetComponent<Text>().text);
 
             GameObject.Find("ClearItem").SendMessage("DeletItemIcon", "");
             Assert.Equal(0, GameObject.Find("ItemIcons").transform.childCount);
