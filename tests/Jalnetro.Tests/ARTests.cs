@@ -181,15 +181,15 @@ namespace Jalnetro.Tests
             player.volume = 0.7f;
             Assert.Equal(0.7f, jump.GetComponent<AudioSource>().volume);
 
-            // The host's ClearAllLens stops the lens and the playback; ARStop stops the sound and rewinds.
+            // The host's ClearAllLens stops the lens, the playback and its sound; ARStop rewinds.
             GameObject.Find("LensHome").SendMessage("StartLens", "");
             Assert.True(Singleton.GetInstance().bLensRunNow);
             GameObject.Find("LensHome").SendMessage("ClearAllLens", "");
             Host.RunFrames(3);
             Assert.False(Singleton.GetInstance().bLensRunNow);
             Assert.Equal(0.1f, Clip(jump).time, 2);
-            player.ARStop(jump);
             Assert.False(jump.GetComponent<AudioSource>().isPlaying);
+            player.ARStop(jump);
             Assert.Equal(0f, Clip(jump).time);
         }
 

@@ -26,6 +26,11 @@ namespace Jalnetro.Characters
         private Dictionary<Animation, float> mPlayStartTimes = new Dictionary<Animation, float>();
 
         /// <summary>
+        /// The scenario sounds started by Play.
+        /// </summary>
+        private List<AudioSource> mPlaySounds = new List<AudioSource>();
+
+        /// <summary>
         /// Starts every Animation of the scenario from its beginning, and the scenario's sound.
         /// Each frame the clips' time is set to the time since the start, until the clip ends; the
         /// clip then holds its last pose.
@@ -40,6 +45,7 @@ namespace Jalnetro.Characters
             if (scenario.audioSource != null)
             {
                 scenario.audioSource.Play();
+                mPlaySounds.Add(scenario.audioSource);
             }
         }
 
@@ -112,14 +118,23 @@ namespace Jalnetro.Characters
         }
 
         /// <summary>
-        /// Stops every playback of this player, frame by frame or started by Play (the scenario
-        /// players' stop-all calls rely on this); the clips keep their current time.
+        /// Stops every playback of this player, frame by frame or started by Play with its sound
+        /// (the scenario players' stop-all calls rely on this); the clips keep their current time.
         /// </summary>
         public void StopPlayingFrameByFrame()
         {
             mPlaybackID++;
             StopAllCoroutines();
             mPlayStartTimes.Clear();
+            foreach (AudioSource sound in mPlaySounds)
+            {
+                // A destroyed scenario's sound is gone with it.
+                if (sound != null)
+                {
+                    sound.Stop();
+                }
+            }
+            mPlaySounds.Clear();
         }
 
         private void StartPlayback(Scenario scenario, Action<bool> onFrame, int frameRate, bool realTime, bool loop)
