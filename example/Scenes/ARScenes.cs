@@ -14,19 +14,19 @@ namespace Example
     /// lies 1.5 below the camera (the Kudan stand-in's floor), a box 20 wide.
     /// "ar": the camera holds KudanTracker, KudanAdapter and the background quad "Background"; the floor "Floor";
     /// "MarkerlessDriver" (MarkerlessTransformDriver) holds "CharacterController" (the user is created under it; its
-    /// centre has a box collider to drag by) and "ARRoot" (the double AR root, holding "MyCharacter", the
-    /// ScenarioPlayer's character); "CharacterSpawner" (both templates), "ScenarioPlayer", "DoubleScenarioPlayer"
-    /// (its double character prefab: AssembleDoubleCharacter with "L_Character", "R_Character" and the self and
-    /// other characters of each sex), "LensHome", the resource objects, and the scenarios "ar_scenario_wave" and
-    /// "ar_scenario_jump" (with sound) that the game's other code would have loaded for ARPlay.
-    /// "ar-debug": the same with ARDebugAdapter on the camera instead of Kudan.
+    /// centre has a box collider to drag by) and "ARRoot" (holding "MyCharacter", the ScenarioPlayer's character);
+    /// "CharacterSpawner" (both templates), "ScenarioPlayer", "LensHome", the resource objects, and the scenarios
+    /// "ar_scenario_wave" and "ar_scenario_jump" (with sound) that the game's other code would have loaded for
+    /// ARPlay. No "DoubleScenarioPlayer": double AR destroys the user that the AR adapters follow, so it runs in
+    /// "slam". "ar-debug": the same with ARDebugAdapter on the camera instead of Kudan.
     /// "renrevan": KudanTracker on the camera, the floor "Target", "markless" (MarkerlessTransformDriver) holding
     /// "RotateParent" (box collider, the model "Model" in it), the hint "TapHint", "UI" (MYUIController) and
     /// "ModelController".
     /// "slam": the detected plane "Plane", "SlamHome" > "RotateHome" > "ScaleHome" > "SlamCharacter" (female,
-    /// AssembleJalnetroSlamCharacter, a box collider standing on the anchor), "SlmARManager", and the players as in
-    /// "ar" (ScenarioPlayer with the SLAM character, double AR under "ScaleHome"): there no AR adapter needs the
-    /// user that WillStartDoubleAR destroys.
+    /// AssembleJalnetroSlamCharacter, a box collider standing on the anchor), "SlmARManager", the players as in
+    /// "ar" (ScenarioPlayer with the SLAM character) and "DoubleScenarioPlayer" (double AR under "ScaleHome"; its
+    /// double character prefab: AssembleDoubleCharacter with "L_Character", "R_Character" and the self and other
+    /// characters of each sex): there no AR adapter needs the user that WillStartDoubleAR destroys.
     /// </summary>
     public static class ARScenes
     {
@@ -74,7 +74,7 @@ namespace Example
             Character mine = Characters.Template(Sex.female);
             mine.name = "MyCharacter";
             mine.transform.SetParent(root.transform, false);
-            Players(mine, root);
+            Players(mine, null);
             ARBundles.Scenario("ar_scenario_wave", 2f, true);
             ARBundles.Scenario("ar_scenario_jump", 1f, true);
         }
@@ -136,13 +136,16 @@ namespace Example
             Players(character, scale);
         }
 
-        /// <summary>"ScenarioPlayer" (playing with mine), "DoubleScenarioPlayer" (playing under root) and "LensHome".</summary>
-        private static void Players(Character mine, GameObject root)
+        /// <summary>"ScenarioPlayer" (playing with mine), "LensHome" and, given a root, "DoubleScenarioPlayer" (playing under it).</summary>
+        private static void Players(Character mine, GameObject doubleRoot)
         {
             new GameObject("ScenarioPlayer").AddComponent<ScenarioPlayer>().MyCharacter = mine;
-            DoubleScenarioPlayer doublePlayer = new GameObject("DoubleScenarioPlayer").AddComponent<DoubleScenarioPlayer>();
-            doublePlayer.arRootObj = root;
-            doublePlayer.doubleCharacterPre = Art.Prefab(PackageScenes.DoubleCharacter().gameObject);
+            if (doubleRoot != null)
+            {
+                DoubleScenarioPlayer doublePlayer = new GameObject("DoubleScenarioPlayer").AddComponent<DoubleScenarioPlayer>();
+                doublePlayer.arRootObj = doubleRoot;
+                doublePlayer.doubleCharacterPre = Art.Prefab(PackageScenes.DoubleCharacter().gameObject);
+            }
             new GameObject("LensHome").AddComponent<LensHome>();
         }
 
