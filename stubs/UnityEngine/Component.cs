@@ -19,12 +19,6 @@ namespace UnityEngine
             set { if (mGameObject != null) mGameObject.name = value; else base.name = value; }
         }
 
-        public string tag
-        {
-            get { return mGameObject.tag; }
-            set { mGameObject.tag = value; }
-        }
-
         public bool CompareTag(string t) { return mGameObject.tag == t; }
 
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
@@ -67,10 +61,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-
-        public void SendMessage(string methodName, object value) { mGameObject.SendMessage(methodName, value); }
-
-        public void SendMessage(string methodName) { mGameObject.SendMessage(methodName, null); }
     }
 
     public class Behaviour : Component

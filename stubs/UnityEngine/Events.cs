@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { mListeners.Add(call); }
 
-        public void RemoveListener(UnityAction call) { mListeners.Remove(call); }
-
         public void RemoveAllListeners() { mListeners.Clear(); }
 
         public void Invoke()
@@ -31,10 +29,6 @@ namespace UnityEngine.Events
         [NonSerialized] private readonly List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { mListeners.Add(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { mListeners.Remove(call); }
-
-        public void RemoveAllListeners() { mListeners.Clear(); }
 
         public void Invoke(T0 arg0)
         {

@@ -66,8 +66,6 @@ namespace UnityEngine
             Host.ActivationChanged(this, was);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -121,10 +119,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive) { return mTransform.GetComponentInChildren<T>(includeInactive); }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mTransform.GetComponentsInChildren<T>(includeInactive); }
-
-        public T GetComponentInParent<T>() { return mTransform.GetComponentInParent<T>(); }
-
         /// <summary>Active scene objects by name; a path "a/b" walks down from a root named "a".</summary>
         public static GameObject Find(string name)
         {
@@ -143,8 +137,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
         /// <summary>Calls the method on every MonoBehaviour of this object, as UnitySendMessage does.</summary>
         public void SendMessage(string methodName, object value)
