@@ -136,7 +136,9 @@ namespace Example
             Players(character, scale);
         }
 
-        /// <summary>"ScenarioPlayer" (playing with mine), "LensHome" and, given a root, "DoubleScenarioPlayer" (playing under it).</summary>
+        /// <summary>
+        /// "ScenarioPlayer" (playing with mine), "LensHome" and, given a root, "DoubleScenarioPlayer" (playing under it).
+        /// </summary>
         private static void Players(Character mine, GameObject doubleRoot)
         {
             new GameObject("ScenarioPlayer").AddComponent<ScenarioPlayer>().MyCharacter = mine;

@@ -12,8 +12,8 @@ namespace Example
     /// native and replay cameras they switch off, the movie-maker prefab they instantiate, CharacterSpawner
     /// with the male and female templates, the double-character prefab (PackageScenes') and "ResourceManager"
     /// (the default profiles CharacterProfile falls back to, and AssetLoader for the profile's assets that a new
-    /// user is assembled from). "movie": the movie maker itself in the scene, so
-    /// that its "MovieGenerator" and "DoubleMovieGenerator" take their own calls and keys.
+    /// user is assembled from). "movie": the movie maker itself in the scene, so that its "MovieGenerator" and
+    /// "DoubleMovieGenerator" take their own calls and keys.
     /// </summary>
     public static class GifScenes
     {
