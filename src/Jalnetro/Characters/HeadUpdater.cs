@@ -57,19 +57,27 @@ namespace Jalnetro.Characters
                 return;
             }
 
-            // Only the mesh of the loaded prefab is copied across, as in UpdateMesh.
             GameObject obj = sender.instance as GameObject;
-            if (obj != null)
+            if (obj != null && SetMesh(obj))
             {
-                SkinnedMeshRenderer skinnedMeshRenderer = obj.GetComponent<SkinnedMeshRenderer>();
-                if (skinnedMeshRenderer == null)
-                {
-                    Debug.LogError("No SkinnedMeshRenderer component on " + obj.name);
-                    return;
-                }
-                mMeshRenderer.sharedMesh = skinnedMeshRenderer.sharedMesh;
                 updating = false;
             }
+        }
+
+        /// <summary>
+        /// Copies only the mesh of the loaded prefab's SkinnedMeshRenderer to the head; false when
+        /// the prefab has none.
+        /// </summary>
+        private bool SetMesh(GameObject obj)
+        {
+            SkinnedMeshRenderer skinnedMeshRenderer = obj.GetComponent<SkinnedMeshRenderer>();
+            if (skinnedMeshRenderer == null)
+            {
+                Debug.LogError("No SkinnedMeshRenderer component on " + obj.name);
+                return false;
+            }
+            mMeshRenderer.sharedMesh = skinnedMeshRenderer.sharedMesh;
+            return true;
         }
 
         AssetBundle lastMeshAb;
@@ -97,17 +105,12 @@ namespace Jalnetro.Characters
             GameObject obj = assetBundle.LoadAsset(ab_name) as GameObject;
             if (obj != null)
             {
-                SkinnedMeshRenderer skinnedMeshRenderer = obj.GetComponent<SkinnedMeshRenderer>();
-                if (skinnedMeshRenderer == null)
-                {
-                    Debug.LogError("No SkinnedMeshRenderer component on " + obj.name);
-
-                    return;
-                }
-
                 // Only the mesh is copied across. The loaded prefab is kept in lastGameObject so
                 // the next call can destroy it.
-                mMeshRenderer.sharedMesh = skinnedMeshRenderer.sharedMesh;
+                if (!SetMesh(obj))
+                {
+                    return;
+                }
 
                 lastMeshAb = assetBundle;
                 lastGameObject = obj;
