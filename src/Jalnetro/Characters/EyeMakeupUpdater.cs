@@ -39,13 +39,7 @@ namespace Jalnetro.Characters
             {
                 return;
             }
-            var eyeshape = GetMeshWithName();
-            if (eyeshape == null)
-            {
-                Debug.LogError("Eyeshape is missing!");
-                return;
-            }
-            eyeshape.sharedMaterial.SetTexture(TEXTURE_NAME, eyeMakeupAsset.textures[eyeShapeUpdater.eyeShapeAsset.index]);
+            SetEyeMakeup(eyeMakeupAsset);
         }
  
         public override bool UpdateColor(Color color)
@@ -92,19 +86,24 @@ namespace Jalnetro.Characters
             {
                 lastMeshAb = ab;
                 SkinnedMeshRenderer[] eyeMakeup = GetComponentsInChildren<SkinnedMeshRenderer>();
-                var eyeshape = GetMeshWithName();
-                if (eyeshape == null)
-                {
-                    Debug.LogError("Eyeshape is missing!");
-                }
-                else
-                {
-                    // Picks the texture matching the current eye shape's index. This needs an eye
-                    // shape loaded first and an index inside textures, or it throws.
-                    Texture2D texture = asset.textures[eyeShapeUpdater.eyeShapeAsset.index];
-                    eyeshape.sharedMaterial.SetTexture(TEXTURE_NAME, texture);
-                }
+                SetEyeMakeup(asset);
 
+            }
+        }
+
+        private void SetEyeMakeup(EyeMakeupAsset asset)
+        {
+            var eyeshape = GetMeshWithName();
+            if (eyeshape == null)
+            {
+                Debug.LogError("Eyeshape is missing!");
+            }
+            else
+            {
+                // Picks the texture matching the current eye shape's index. This needs an eye
+                // shape loaded first and an index inside textures, or it throws.
+                Texture2D texture = asset.textures[eyeShapeUpdater.eyeShapeAsset.index];
+                eyeshape.sharedMaterial.SetTexture(TEXTURE_NAME, texture);
             }
         }
 
