@@ -319,6 +319,8 @@ namespace Jalnetro.Tests
             Host.RunFrame();
             Assert.True(Toggle("150,30,60").isOn);
             Assert.False(Toggle("90,56,37").isOn);
+            Toggle("tab_eyelash").isOn = true;
+            WaitLocal("assets/female/eyelash/lash_long");
             Toggle("tab_skin").isOn = true;
             Assert.True(Wait(() => GameObject.Find("241,194,167") != null));
             Assert.True(Toggle("241,194,167").isOn);
@@ -329,6 +331,12 @@ namespace Jalnetro.Tests
             GameObject.Find("TopBar").GetComponent<TopBar>().SelectCloth();
             WaitFor("suit_party");
             Assert.True(Toggle("suit_party").isOn);
+
+            // Edited again once its assets are local, the character wears the saved colours.
+            EditSaved(SavedFemale(PONYTAIL, "\"r\": 150, \"g\": 30, \"b\": 60", ""));
+            Assert.True(Wait(() => Mesh("hair") == "hair_ponytail" && Part("eyes/eyes_default/eyelash").GetTexture("_MainTex")?.name == "lash_long"));
+            Assert.Equal((Color)new Color32(150, 30, 60, 255), Part("hair").color);
+            Assert.Equal((Color)new Color32(40, 30, 30, 255), Part("eyes/eyes_default/eyelash").color);
         }
 
         [Fact]

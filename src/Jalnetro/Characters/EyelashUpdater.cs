@@ -63,6 +63,7 @@ namespace Jalnetro.Characters
             }
 
             UpdateEyelash();
+            UpdateColor(CharacterProfile.instance.GetSelectedFeature(part).color);
             // Ends the update begun by UpdateAsset.
             updating = false;
         }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Utils.AssetManagement;
+using Jalnetro.Resources;
 
 namespace Jalnetro.Characters
 {
@@ -30,6 +31,7 @@ namespace Jalnetro.Characters
             // A failed swap leaves updating set, as in the other updaters.
             if (SetMesh(sender.instance))
             {
+                UpdateColor(CharacterProfile.instance.GetSelectedFeature(part).color);
                 updating = false;
             }
         }
