@@ -44,8 +44,13 @@ public class InitAssembleCharacter : MonoBehaviour
     }
     private void downloadCenterMyJsonEnd(Dictionary<string,string> characterDictionary)
     {
+        // A failed profile download leaves nothing to assemble: assembly ends here.
         if (characterDictionary == null)
         {
+            if (mAssembleCreaterEnd != null)
+            {
+                mAssembleCreaterEnd();
+            }
             return;
         }
 
@@ -111,11 +116,16 @@ public class InitAssembleCharacter : MonoBehaviour
                 Help.SaveInitAssets(assetBunldeValue, MysSex.ToString(), currentType);
             }
         }
+        // No part was started, so none will call back: assembly ends here.
+        if (mIRenderCount == 0 && mAssembleCreaterEnd != null)
+        {
+            mAssembleCreaterEnd();
+        }
     }
 
     /// <summary>
     /// Runs once per finished part and fires the completion callback when the count reaches zero or
-    /// below. If no part was started, this is never called, so the callback never fires.
+    /// below. If no part was started, downloadCenterMyJsonEnd fires the callback instead.
     /// </summary>
     void HanderAssembleCharacterItemBack(BodyTypeData handerBodyTypeData)
     {

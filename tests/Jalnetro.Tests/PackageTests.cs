@@ -262,6 +262,15 @@ namespace Jalnetro.Tests
         [Fact]
         public void AssemblyCallsBackOnceWhenPartsFail()
         {
+            var mine = GameObject.Find("MyCharacter").GetComponent<InitAssembleCharacter>();
+            int done = 0;
+            // Nothing to assemble: no part for her sex, then a package that fails to download.
+            Write("character.json", new Dictionary<string, string> { { "malehead", "leo_head" } });
+            mine.StartAssembleCharacter(() => done++);
+            Write("character.json", new Dictionary<string, string> { { "femalehead", Url("mia_hat") } });
+            mine.StartAssembleCharacter(null);
+            Assert.True(RunUntil(() => done == 2, NET_FRAMES));
+
             Downloaded();
             File.WriteAllText(Path.Combine(mBundles, "junk"), "");
             // No eye shape for the makeup, a file that is no bundle, a missing package and a part the template lacks.
@@ -270,12 +279,10 @@ namespace Jalnetro.Tests
                 { "femalehead", "mia_head" }, { "femaleeyemakeup", "mia_makeup" }, { "femalehair", "junk" },
                 { "femaletop", "missing" }, { "femalegif", "mia_top" },
             });
-            var mine = GameObject.Find("MyCharacter").GetComponent<InitAssembleCharacter>();
-            int done = 0;
-            mine.StartAssembleCharacter(() => done++);
+            mine.StartAssembleCharacter(null);
             Host.RunFrames(10);
 
-            Assert.Equal(1, done);
+            Assert.Equal(3, done);
             Assert.Equal("mia_head", Part(mine, "head").sharedMesh.name);
             Assert.Equal("female_hair", Part(mine, "hair").sharedMesh.name);
         }
