@@ -768,6 +768,11 @@ public class HomePreview : MonoBehaviour
 
     private void hideFaceMask()
     {
+        // As in showFaceMask: with the mask off, Start made no meshFilter.
+        if (CurrentFaceMaskType == FaceMaskType.None || !UseFaceMask || !TexCoordinatesFile)
+        {
+            return;
+        }
         meshFilter.mesh.Clear();
     }
 

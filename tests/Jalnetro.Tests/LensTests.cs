@@ -30,11 +30,13 @@ namespace Jalnetro.Tests
             Singleton.GetInstance().bLensRunNow = false;
         }
 
-        /// <summary>Loads the scene with the host's face count and starts the lens as the host does.</summary>
-        private static void StartLens(string scene, int faces)
+        /// <summary>Loads the scene with the host's face count and starts the lens as the host does; setup changes
+        /// the lens as its bundle would, before it starts.</summary>
+        private static void StartLens(string scene, int faces, System.Action<HomePreview> setup = null)
         {
             NativeHost.Set("_getFaceCount", faces.ToString());
             Host.LoadScene(scene);
+            setup?.Invoke(Object.FindObjectOfType<HomePreview>());
             Host.RunFrames(2);
             GameObject.Find("LensHome").SendMessage("StartLens", "");
         }
@@ -165,6 +167,15 @@ namespace Jalnetro.Tests
             Input.SetKey(KeyCode.Space, true);
             Host.RunFrame();
             Assert.True(Active("Hearts"));
+
+            // With the mask off, its type leaves it be and the frames run without a fault.
+            var faults = new List<string>();
+            Application.LogCallback keep = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
+            Application.logMessageReceived += keep;
+            StartLens("lens", 1, preview => preview.UseFaceMask = false);
+            Host.RunFrame();
+            Application.logMessageReceived -= keep;
+            Assert.Empty(faults);
         }
 
         /// <summary>The host's messages: playAudio switches the music and the action's sound; captureScreenshot
