@@ -647,19 +647,19 @@ public class HomePreview : MonoBehaviour
         for (int i = 0; i < ActionShowComponent.Length; i++)
         {
             // AudioSource is not a MonoBehaviour, so it is enabled separately. Any other component
-            // type is cast to MonoBehaviour.
+            // type is cast to Behaviour.
             if (ActionShowComponent[i].GetType() == typeof(AudioSource))
             {
                 (ActionShowComponent[i] as AudioSource).enabled = false;
             }
             else
             {
-                (ActionShowComponent[i] as MonoBehaviour).enabled = false;
+                (ActionShowComponent[i] as Behaviour).enabled = false;
             }
         }
         for (int i = 0; i < ActionHideComponent.Length; i++)
         {
-            (ActionHideComponent[i] as MonoBehaviour).enabled = true;
+            (ActionHideComponent[i] as Behaviour).enabled = true;
         }
     }
 
@@ -695,12 +695,12 @@ public class HomePreview : MonoBehaviour
             }
             else
             {
-                (ActionShowComponent[i] as MonoBehaviour).enabled = true;
+                (ActionShowComponent[i] as Behaviour).enabled = true;
             }
         }
         for (int i = 0; i < ActionHideComponent.Length; i++)
         {
-            (ActionHideComponent[i] as MonoBehaviour).enabled = false;
+            (ActionHideComponent[i] as Behaviour).enabled = false;
         }
     }
     private void showFaceMask()

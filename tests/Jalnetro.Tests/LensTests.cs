@@ -67,7 +67,12 @@ namespace Jalnetro.Tests
             var log = new List<string>();
             Application.LogCallback keep = (text, stack, type) => log.Add(text);
             Application.logMessageReceived += keep;
-            StartLens("lens", 2);
+            StartLens("lens", 2, preview =>
+            {
+                // Components that are no script: a hum that stops on the action, a glow animator that plays on it.
+                preview.ActionHideComponent = new[] { preview.ActionHideComponent[0], new GameObject("Hum").AddComponent<AudioSource>() };
+                preview.ActionShowComponent = new[] { preview.ActionShowComponent[0], new GameObject("Glow").AddComponent<Animator>() };
+            });
             Assert.Equal(new Vector3(0.66f, 0.66f, 0.66f), Find("3Dmodel").localScale);
             Assert.Equal(new Vector3(0.66f, 0.66f, 0.66f), Find("Glasses(Clone)").localScale);
             // The screen animation's 2x2 sheet steps to the next cell every 0.1 s.
@@ -87,6 +92,7 @@ namespace Jalnetro.Tests
             Assert.False(Program.Find("Smoke").GetComponent<ParticleSystem>().emission.enabled);
             Assert.True(Program.Find("Pop").GetComponent<AudioSource>().enabled);
             Assert.False(Program.Find("MouthHint").GetComponent<UnityEngine.UI.RawImage>().enabled);
+            Assert.True(!Program.Find("Hum").GetComponent<AudioSource>().enabled && Program.Find("Glow").GetComponent<Animator>().enabled);
 
             // Stars (0.5 s) end first; the action re-arms once Hearts (1 s) has ended too.
             NativeHost.Set("_getMouthOpen", "0");
@@ -96,6 +102,7 @@ namespace Jalnetro.Tests
             Assert.Contains("hearts_0 (UnityEngine.Sprite)", log);
             Host.RunFrames(15);
             Assert.True(!Active("Hearts") && Active("Beard"));
+            Assert.True(Program.Find("Hum").GetComponent<AudioSource>().enabled && !Program.Find("Glow").GetComponent<Animator>().enabled);
 
             // The second face leaves: its props are parked far away.
             NativeHost.Set("_getMultipleFaceIfFaceIn", "1 0");
