@@ -155,7 +155,7 @@ public class HomePreview : MonoBehaviour
             }
             else
             {
-                meshFilter = new MeshFilter();
+                meshFilter = gameObject.AddComponent<MeshFilter>();
                 meshFilter.mesh = new Mesh();
 
                 modelTexCoords = GetTextureCoordinates();

@@ -150,6 +150,8 @@ namespace Jalnetro.Tests
             NativeHost.Set("_getMultipleFaceIfFaceIn", "1");
             Host.RunFrame();
             Mesh mask = Mask();
+            // The mask's mesh is on a MeshFilter of the lens object, where it can be drawn.
+            Assert.Same(mask, GameObject.Find("HomePreview").GetComponent<MeshFilter>().mesh);
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, mask.triangles);
             Assert.Equal(new Vector3(1, 1, 1), mask.vertices[2]);
             Assert.Equal(new Vector2(0.9f, 0.9f), mask.uv[2]);
