@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Runtime.InteropServices;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Places props on each tracked face, turns them with the device, and runs the configured action
@@ -566,11 +567,11 @@ public class HomePreview : MonoBehaviour
 
             if (tmpStringArray[0] == "v")
             {
-                model_vertices.Add(new Vector3(float.Parse(tmpStringArray[1]), float.Parse(tmpStringArray[2]), float.Parse(tmpStringArray[3])));
+                model_vertices.Add(new Vector3(float.Parse(tmpStringArray[1], CultureInfo.InvariantCulture), float.Parse(tmpStringArray[2], CultureInfo.InvariantCulture), float.Parse(tmpStringArray[3], CultureInfo.InvariantCulture)));
             }
             else if (tmpStringArray[0] == "vt")
             {
-                model_uv.Add(new Vector2(float.Parse(tmpStringArray[1]), float.Parse(tmpStringArray[2])));
+                model_uv.Add(new Vector2(float.Parse(tmpStringArray[1], CultureInfo.InvariantCulture), float.Parse(tmpStringArray[2], CultureInfo.InvariantCulture)));
             }
             else if (tmpStringArray[0] == "f")
             {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Example;
@@ -140,7 +141,17 @@ namespace Jalnetro.Tests
         [Fact]
         public void ShowsTheMaskAsItsTypeSaysAndHoldsTheEyebrowAction()
         {
-            StartLens("lens", 1);
+            // On a device whose locale writes decimals with a comma, the coordinates file reads as written.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                StartLens("lens", 1);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             NativeHost.Set("_getFaceModel", "4 0 0 1 1 0 1 1 1 1 0 1 1 2 0 1 2 0 2 3");
             NativeHost.Set("_getMouthOpen", "1");
             Host.RunFrame();
