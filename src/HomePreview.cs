@@ -614,7 +614,7 @@ public class HomePreview : MonoBehaviour
                 {
                     for (int i = 0; i < ScreenAnimationHCount; i++)
                     {
-                        this.ScreenAnimation.uvRect = new Rect(i * w, ScreenAnimationVCount - j * h, w, h);
+                        this.ScreenAnimation.uvRect = new Rect(i * w, 1 - (j + 1) * h, w, h);
                         yield return new WaitForSeconds(waitTime);
                     }
                 }

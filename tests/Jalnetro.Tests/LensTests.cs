@@ -76,8 +76,9 @@ namespace Jalnetro.Tests
             });
             Assert.Equal(new Vector3(0.66f, 0.66f, 0.66f), Find("3Dmodel").localScale);
             Assert.Equal(new Vector3(0.66f, 0.66f, 0.66f), Find("Glasses(Clone)").localScale);
-            // The screen animation's 2x2 sheet steps to the next cell every 0.1 s.
+            // The screen animation's 2x2 sheet steps to the next cell every 0.1 s, from the top left.
             var sheet = Program.Find("ScreenAnimation").GetComponent<UnityEngine.UI.RawImage>();
+            Assert.Equal(new Rect(0, 0.5f, 0.5f, 0.5f), sheet.uvRect);
             float x = sheet.uvRect.x;
             Host.RunFrames(3);
             Assert.NotEqual(x, sheet.uvRect.x);
