@@ -25,8 +25,13 @@ public class HomeBtnExit : MonoBehaviour
 			return;
 		}
 		Texture2D t = YaSingleMono<StayBackground>.Instance.icon_exit;
-		// A new sprite is created every frame from the icon, keeping the current sprite's pivot.
-		mainExitImg.sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), mainExitImg.sprite.pivot);        
+		// A new sprite is created when the icon changes, keeping the current sprite's pivot (in pixels;
+		// Create takes it normalized).
+		if (mainExitImg.sprite.texture != t)
+		{
+			Sprite s = mainExitImg.sprite;
+			mainExitImg.sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(s.pivot.x / s.rect.width, s.pivot.y / s.rect.height));
+		}
 		exitDialog.texture = YaSingleMono<StayBackground>.Instance.exit_game_bg;
 		btnYes.texture = YaSingleMono<StayBackground>.Instance.exit_yes_btn;
 		btnNo.texture = YaSingleMono<StayBackground>.Instance.exit_no_btn;

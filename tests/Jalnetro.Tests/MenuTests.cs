@@ -209,7 +209,12 @@ namespace Jalnetro.Tests
             theme.icon_exit = icon;
             Host.RunFrame();
             Assert.True(GameObject.Find("HomeBtnExit").GetComponent<Canvas>().enabled);
-            Assert.Same(icon, GameObject.Find("ExitButton").GetComponent<Image>().sprite.texture);
+            Sprite sprite = GameObject.Find("ExitButton").GetComponent<Image>().sprite;
+            Assert.Same(icon, sprite.texture);
+            // One sprite for the icon, centred as the one before it.
+            Host.RunFrames(2);
+            Assert.Same(sprite, GameObject.Find("ExitButton").GetComponent<Image>().sprite);
+            Assert.Equal(new Vector2(2, 2), sprite.pivot);
             Assert.Equal("exit_no_btn", Program.Find("No").GetComponent<RawImage>().texture.name);
 
             for (int i = 0; i < 2; i++) Program.Run("key Space");
