@@ -24,7 +24,8 @@ public class DownLoadOtherCharaterBundles : MonoBehaviour
     {
         get
         {
-            if (null == sInstance)
+            // Compared as a plain reference: a MonoBehaviour made with new compares equal to null.
+            if (null == (object)sInstance)
             {
                 // Creates the instance with new instead of AddComponent, so it is not attached to
                 // any GameObject.
