@@ -170,6 +170,9 @@ public class CheckDownloadCenter
 			{
 				mDownLoadStatusHander(-1);
 				mDownLoadStatusHander = null;
+			} else if (mDownLoadEndHander != null) {
+				mDownLoadEndHander (null);
+				mDownLoadEndHander = null;
 			}
 		}
 	}
