@@ -114,10 +114,10 @@ public class RankingList : MonoBehaviour
         else
         {
             // Other users' names keep the first two and last two characters, so "abcdef" becomes
-            // "ab******ef". Names shorter than two characters make Substring throw.
-            string username = _userName.Substring(0, 2);
+            // "ab******ef". A shorter name keeps what it has at each end, so "a" becomes "a******a".
+            string username = _userName.Substring(0, Mathf.Min(2, _userName.Length));
             username += "******";
-            username += _userName.Substring(_userName.Length - 2, 2);
+            username += _userName.Substring(Mathf.Max(0, _userName.Length - 2));
             userName.text = username;
         }
         userScore.text = _score.ToString();
