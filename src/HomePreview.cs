@@ -815,6 +815,7 @@ public class HomePreview : MonoBehaviour
         byte[] bytes = t.EncodeToPNG();
         t.Compress(true);
         t.Apply();
+        Destroy(t);
         DateTime mTime = default(DateTime);
         mTime = System.DateTime.Now;
         String fileName = String.Format("image{0}{1}{2}{3}.png", mTime.Day, mTime.Hour, mTime.Minute, mTime.Second);
