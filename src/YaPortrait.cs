@@ -90,5 +90,6 @@ public class YaPortrait : MonoBehaviour
         {
             myImg.texture = www.texture;
         }
+        www.Dispose();
     }
 }

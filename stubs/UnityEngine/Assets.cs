@@ -90,7 +90,7 @@ namespace UnityEngine
     }
 
     /// <summary>file:// reads the file at once; http(s):// downloads on a background task; isDone flips when finished.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient sClient = new HttpClient();
 
@@ -142,5 +142,8 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting { get { return !mDone; } }
+
+        /// <summary>Frees the downloaded bytes, as Unity's frees the request.</summary>
+        public void Dispose() { bytes = new byte[0]; }
     }
 }
