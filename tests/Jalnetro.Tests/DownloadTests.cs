@@ -72,6 +72,33 @@ namespace Jalnetro.Tests
         }
 
         [Fact]
+        public void FailedFeatureDownloadAnswersFalseAndAppliesNothing()
+        {
+            Host.LoadScene("Download");
+            Assert.True(RunUntil(() => AssetDownloader.instance.manifestReady, NET_FRAMES));
+            string url = JalneTroInterface.SERVER_URL;
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            JalneTroInterface.SERVER_URL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/";
+            closed.Stop();
+            try
+            {
+                GameObject.Find("DownloadManager").SendMessage("DownloadCharacterFeatures", PROFILE);
+                // The tasks give up at their first failure.
+                foreach (string id in new[] { HEAD, HAIR })
+                    AssetDownloader.instance.GetDownloadTask(id).maxRetryCount = 0;
+                Assert.True(RunUntil(() => { mCalls.AddRange(Native()); return Called(mCalls.ToArray(), "_unityDownloadDataStatus"); }, NET_FRAMES));
+            }
+            finally
+            {
+                JalneTroInterface.SERVER_URL = url;
+            }
+
+            Assert.True(Called(mCalls.ToArray(), "_unityDownloadDataStatus False"));
+            Assert.False(File.Exists(ProfilePath));
+        }
+
+        [Fact]
         public void NewerLocalProfileIsKept()
         {
             string local = PROFILE.Replace("250000000", "2000000000");

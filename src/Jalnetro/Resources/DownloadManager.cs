@@ -129,13 +129,19 @@ namespace Jalnetro.Resources
             }
 
             DownloadProcess downloadProcess = AssetDownloader.instance.DownloadAssets(downloadTasks.ToArray());
-            // Loops until errorCode equals 1, sending progress to native every frame. Any other
-            // final code would keep it looping.
-            while (downloadProcess.errorCode != 1)
+            // Loops while the downloads run (errorCode 0), sending progress to native every frame.
+            // A failed download (any other code than 1) answers false.
+            while (downloadProcess.errorCode == 0)
             {
                 HomeNative._unityDownloadProcess(downloadProcess.progress.ToString());
 
                 yield return null;
+            }
+
+            if (downloadProcess.errorCode != 1)
+            {
+                CompleteDownloadFeatures(null);
+                yield break;
             }
 
             // The profile is applied only after all of its assets are present.
