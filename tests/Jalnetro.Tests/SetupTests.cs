@@ -360,6 +360,17 @@ namespace Jalnetro.Tests
         }
 
         [Fact]
+        public void UpdateSexBeforeTheProfileIsReadLoadsItFirst()
+        {
+            Host.LoadScene("Download");
+            CharacterProfile.UpdateSex(Sex.male);
+            Assert.Equal("assets/male/hair/hair_crew", CharacterProfile.instance.GetSelectedFeature(AssetType.hair).assetID);
+            // Cancelling goes back to the profile as it was loaded.
+            CharacterProfile.CancelModification();
+            Assert.Equal(Sex.female, CharacterProfile.instance.sex);
+        }
+
+        [Fact]
         public void SaveResetsTheFeaturesWhenOneIsOfTheOtherSex()
         {
             Host.LoadScene("SexSelection");

@@ -201,12 +201,12 @@ namespace Jalnetro.Resources {
 
         /// <summary>
         /// Only the first call takes a snapshot, so later calls keep the state from before the
-        /// first edit. sInstance must already be loaded.
+        /// first edit. The profile is loaded first if it has not been yet.
         /// </summary>
         public static void StartModification() {
             sIsModifying = true;
             if (sSavedInstance == null) {
-                sSavedInstance = sInstance.Clone();
+                sSavedInstance = instance.Clone();
             }
         }
 
