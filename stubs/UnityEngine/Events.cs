@@ -15,6 +15,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { mListeners.Add(call); }
 
+        public void RemoveListener(UnityAction call) { mListeners.Remove(call); }
+
         public void RemoveAllListeners() { mListeners.Clear(); }
 
         public void Invoke()

@@ -74,6 +74,15 @@ namespace Jalnetro.UI
 			Utils.MonoSingleton<DownloadManager>.instance.onManifestUpdated.AddListener(RecreateIcons);
 		}
 
+		/// <summary>
+		/// The download manager outlives the scene, so a destroyed container leaves its event.
+		/// </summary>
+		protected virtual void OnDestroy()
+		{
+			if (!quitting)
+				Utils.MonoSingleton<DownloadManager>.instance.onManifestUpdated.RemoveListener(RecreateIcons);
+		}
+
 		protected virtual void Update()
 		{
 			// Thumbnails load at most one per frame, so a large grid spreads its loading cost over
