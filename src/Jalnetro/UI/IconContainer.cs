@@ -137,6 +137,10 @@ namespace Jalnetro.UI
 
 		protected void RecreateIcons()
 		{
+			// A hidden container has no icons; OnEnable creates them when it is shown.
+			if (!isActiveAndEnabled)
+				return;
+
 			StopAllCoroutines();
 			DestroyIcons();
 			CreateIcons();
