@@ -40,14 +40,16 @@ namespace Jalnetro.UI.Setup
             // selection event fires for it.
             OnSelectedFeatureUpdate();
 
-            // Only this handler is removed in OnDestroy; the UnityEvent listeners added above stay
-            // registered.
+            // OnDestroy removes this handler and the UnityEvent listeners added above.
             CharacterProfile.onAssetUpdate += OnAssetUpdate;
         }
 
         private void OnDestroy()
         {
             CharacterProfile.onAssetUpdate -= OnAssetUpdate;
+            SkinColorItemGrid.onEnable.RemoveListener(Cleanup);
+            SkinColorItemGrid.onDisable.RemoveListener(OnSelectedFeatureUpdate);
+            FeatureToggle.onSelectionUpdate.RemoveListener(OnSelectedFeatureUpdate);
         }
 
         /// <summary>
