@@ -70,6 +70,11 @@ namespace Jalnetro.Characters
 
         private void UpdateEyelash()
         {
+            // Before any eyelash texture is set, a new eye shape keeps its own.
+            if (texture == null)
+            {
+                return;
+            }
             var eyelash = GetEyelashMesh();
             if(eyelash == null)
             {
@@ -129,6 +134,7 @@ namespace Jalnetro.Characters
                 var mesh = asset as Texture2D;
                 lastMeshAb = ab;
                 lastGameObject = asset;
+                texture = asset;
                 var eyelash = GetEyelashMesh();
                 if (eyelash == null)
                 {
