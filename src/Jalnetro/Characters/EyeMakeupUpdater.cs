@@ -109,8 +109,8 @@ namespace Jalnetro.Characters
 
 
         /// <summary>
-        /// Clones the material of every renderer using the Jalnetro/Eye shader and returns the last
-        /// match, or null when none match.
+        /// Gives every renderer using the Jalnetro/Eye shader its own copy of its material (once)
+        /// and returns the last match, or null when none match.
         /// </summary>
         private SkinnedMeshRenderer GetMeshWithName()
         {
@@ -123,7 +123,7 @@ namespace Jalnetro.Characters
                     && eyeMakeup.sharedMaterial.shader.name.Equals("Jalnetro/Eye"))
                 {
                     // Make the material become an instance
-                    Material material = new Material(eyeMakeup.sharedMaterial);
+                    Material material = eyeMakeup.material;
                     eyeMakeup.sharedMaterial = material;
                     eyeshape = eyeMakeup;
                 }

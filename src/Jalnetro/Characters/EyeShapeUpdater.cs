@@ -128,8 +128,8 @@ namespace Jalnetro.Characters
         {
         }
         /// <summary>
-        /// Clones the material of every Jalnetro/Eye renderer and returns the last match, or null
-        /// when none match.
+        /// Gives every Jalnetro/Eye renderer its own copy of its material (once) and returns the
+        /// last match, or null when none match.
         /// </summary>
         private SkinnedMeshRenderer GetMeshWithName()
         {
@@ -142,7 +142,7 @@ namespace Jalnetro.Characters
                     && eyebrow.sharedMaterial.shader.name.Equals("Jalnetro/Eye"))
                 {
                     // Make the material become an instance
-                    Material material = new Material(eyebrow.sharedMaterial);
+                    Material material = eyebrow.material;
                     eyebrow.sharedMaterial = material;
                     
                     eyeshape = eyebrow;

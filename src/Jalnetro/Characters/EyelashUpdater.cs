@@ -86,9 +86,9 @@ namespace Jalnetro.Characters
         }
 
         /// <summary>
-        /// Each call clones the matched material and assigns the clone. This keeps edits off the
-        /// shared asset. The copy is made from the current material, so a texture or colour set
-        /// earlier carries over. Returns null when nothing matches.
+        /// The first call gives the matched renderer its own copy of its material, which later
+        /// calls reuse. This keeps edits off the shared asset, and a texture or colour set earlier
+        /// stays. Returns null when nothing matches.
         /// </summary>
         private SkinnedMeshRenderer GetEyelashMesh()
         {
@@ -104,7 +104,7 @@ namespace Jalnetro.Characters
                     && updater == null)
                 {
                     // Make the material become an instance
-                    Material material = new Material(renderer.sharedMaterial);
+                    Material material = renderer.material;
                     renderer.sharedMaterial = material;
                     eyelash = renderer;
                     break;
@@ -143,8 +143,8 @@ namespace Jalnetro.Characters
                 else
                 {
                     eyelash.sharedMaterial.SetTexture(TEXTURE_NAME, mesh);
-                    // UpdateColor looks up the renderer again and clones the material a second
-                    // time. The clone copies the texture just set.
+                    // UpdateColor looks up the renderer again; its material keeps the texture
+                    // just set.
                     UpdateColor(currentAssetTypeColor);
                 }
             }

@@ -10,8 +10,8 @@ namespace Jalnetro.Characters
         [SerializeField] bool updateMaterials = true;
 
         /// <summary>
-        /// Stores the colour as the character's skin colour, then tints a copy of the current
-        /// shared material, so the source material keeps its colour. With no material, one is built
+        /// Stores the colour as the character's skin colour, then tints the renderer's own copy of
+        /// its material (made once), so the source material keeps its colour. With no material, one is built
         /// from the "Jalnetro/Head" shader. If that shader is missing, only the skin colour is
         /// stored. Returns true in every case.
         /// </summary>
@@ -23,7 +23,7 @@ namespace Jalnetro.Characters
             if (mMeshRenderer.sharedMaterial != null)
             {
                 Help.DebugLog("2 Head color == " + color);
-                Material material = new Material(mMeshRenderer.sharedMaterial);
+                Material material = mMeshRenderer.material;
                 material.color = color;
                 Help.DebugLog("3 Head color == " + color);
 
