@@ -101,6 +101,7 @@ namespace Jalnetro.Characters
                 if(animation == null)
                 {
                     Debug.LogError("No Animator component on " + model.name);
+                    Destroy(model);
                     base.OnLoadComplete(sender, success);
                     return;
                 }
