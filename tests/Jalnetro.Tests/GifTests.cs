@@ -295,6 +295,25 @@ namespace Jalnetro.Tests
             Assert.True(Has("_margeGifFromNativeError MargeDoubleGifFromNative is busy now"));
         }
 
+        /// <summary>A double GIF without the other's bundle answers its error; with the bundle there, the next requests render.</summary>
+        [Fact]
+        public void ADoubleGifMissingTheOthersBundleAnswersItsErrorAndLaterRequestsRender()
+        {
+            string other = Path.Combine(mBundles, "gif_hug_001", "r_female_gif_hug_001");
+            File.Delete(other);
+            string folder = Answer("gif_hug_001", "double");
+            Send("DoubleGifGenerator", "MargeDoubleGifFromNative", mOtherJson);
+            Assert.True(Until("_margeGifFromNativeError MargeDoubleGifFromNative 我的资源是空的"));
+            Assert.True(Until("_unityReloadData"));
+
+            File.WriteAllText(other, "bundle");
+            Send("DoubleGifGenerator", "MargeDoubleGifFromNative", mOtherJson);
+            Assert.True(Until("_unityReloadData " + folder));
+            folder = Answer("gif_afraid_001", "out");
+            Send("GifGenerator", "MargeGifFromNative", "x");
+            Assert.True(Until("_unityReloadData " + folder));
+        }
+
         /// <summary>Each missing piece answers its error and an empty result, and frees the generator.</summary>
         [Theory]
         [InlineData("gif_missing_001", "MargeGifFromNative gifaAssetBundle == null")]

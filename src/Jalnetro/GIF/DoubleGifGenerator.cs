@@ -205,9 +205,9 @@ namespace Jalnetro.GIF
             {
                 mOtherCharacter.animationPlayer.StopPlayingFrameByFrame();
             }
-            // selfBundle is the marker for a live self scene; selfGo is assumed non-null whenever
-            // it is set.
-            if (selfBundle != null)
+            // selfGo marks a live self scene; a request that failed before creating it leaves
+            // selfBundle set.
+            if (selfGo != null)
             {
                 selfGo.transform.localScale = new Vector3(1f, 1f, 1f);
                 selfGo.transform.localEulerAngles = new Vector3(0, 0, 0);
