@@ -225,13 +225,21 @@ namespace Jalnetro.Tests
             Assert.True(pair == null);
         }
 
-        [Fact]
-        public void DoubleARWithoutTheScenesBundlesClearsTheLens()
+        /// <summary>"ar_noasset": the scene's bundles are there, but hold scenarios of other names.</summary>
+        [Theory]
+        [InlineData("ar_missing")]
+        [InlineData("ar_noasset")]
+        public void DoubleARWithoutTheScenesBundlesOrScenariosClearsTheLens(string scene)
         {
+            foreach (string name in new[] { "l_female_ar_noasset", "r_male_ar_noasset" })
+            {
+                AssetBundle.Register(name, Art.Prefab(ARBundles.Scenario("ar_other", 2f, false)));
+                Write("scenarios/" + name, "x");
+            }
             Singleton.GetInstance().bLensRunNow = true;
-            Assert.Equal(0, DoublePlay("ar_missing"));
+            Assert.Equal(0, DoublePlay(scene));
             Assert.False(Singleton.GetInstance().bLensRunNow);
-            Assert.Null(GameObject.Find("l_female_ar_missing(Clone)"));
+            Assert.Null(GameObject.Find("l_female_" + scene + "(Clone)"));
         }
 
         [Fact]

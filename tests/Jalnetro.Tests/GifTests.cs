@@ -314,6 +314,31 @@ namespace Jalnetro.Tests
             Assert.True(Until("_unityReloadData " + folder));
         }
 
+        /// <summary>A double movie missing its scenarios answers an empty path to its caller, and the next one renders.</summary>
+        [Fact]
+        public void ADoubleMovieMissingItsScenariosAnswersEmptyAndTheNextRenders()
+        {
+            // Bundles of the scenario's names that hold scenarios named otherwise.
+            Directory.CreateDirectory(Path.Combine(mBundles, "gif_noasset_002"));
+            foreach (string name in new[] { "l_male_gif_noasset_002", "r_female_gif_noasset_002" })
+            {
+                AssetBundle.Register(name, GifBundles.Scenario("gif_other_name", 1f, UnityEngine.Color.white));
+                File.WriteAllText(Path.Combine(mBundles, "gif_noasset_002", name), "bundle");
+            }
+            Host.LoadScene("movie");
+            Host.RunFrame();
+            var movie = Object.FindObjectOfType<DoubleMovieGenerator>();
+            var results = new List<string>();
+            Answer("gif_noasset_002", "double");
+            movie.MargeDouble1_1FromNative(mOtherJson, results.Add);
+            Assert.True(RunUntil(() => results.Count == 1));
+
+            string folder = Answer("gif_hug_001", "double");
+            movie.MargeDouble1_1FromNative(mOtherJson, results.Add);
+            Assert.True(RunUntil(() => results.Count == 2));
+            Assert.Equal(new[] { "", folder + "/share.mp4" }, results);
+        }
+
         /// <summary>Each missing piece answers its error and an empty result, and frees the generator.</summary>
         [Theory]
         [InlineData("gif_missing_001", "MargeGifFromNative gifaAssetBundle == null")]

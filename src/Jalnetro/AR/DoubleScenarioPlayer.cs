@@ -344,12 +344,14 @@ namespace Jalnetro.AR
 
 
 
-            selfGo = Instantiate(selfObj) as GameObject;
-            otherGo = Instantiate(otherObj) as GameObject;
+            selfGo = selfObj != null ? Instantiate(selfObj) as GameObject : null;
+            otherGo = otherObj != null ? Instantiate(otherObj) as GameObject : null;
             // Both copies stay hidden until didPlay has parented and placed them, so they never
             // show for a frame at the origin.
-            otherGo.SetActive(false);
-            selfGo.SetActive(false);
+            if (otherGo != null)
+                otherGo.SetActive(false);
+            if (selfGo != null)
+                selfGo.SetActive(false);
 
             if (selfGo == null || otherGo == null)
             {

@@ -468,13 +468,16 @@ namespace Jalnetro.GIF
                 UnityEngine.Object otherObj = otherBundle.LoadAsset(otherGifName);
                 Help.DebugLog("DoubleGifGenerator   selfObj==" + selfObj);
                 Help.DebugLog("DoubleGifGenerator  0000000000");
-                selfGo = GameObject.Instantiate(selfObj) as GameObject;
+                selfGo = selfObj != null ? GameObject.Instantiate(selfObj) as GameObject : null;
                 Help.DebugLog("DoubleGifGenerator  1111111111");
-                otherGo = GameObject.Instantiate(otherObj) as GameObject;
+                otherGo = otherObj != null ? GameObject.Instantiate(otherObj) as GameObject : null;
                 Help.DebugLog("DoubleGifGenerator 22222");
                 // The other scene is kept inactive; only the self scene is shown and its camera
                 // records.
-                otherGo.SetActive(false);
+                if (otherGo != null)
+                {
+                    otherGo.SetActive(false);
+                }
                 if (selfGo == null || otherGo == null)
                 {
                     Help.DebugLog("DoubleGifGenerator-------object==null");

@@ -332,11 +332,14 @@ namespace Jalnetro.GIF
             Help.DebugLog("DoubleGifGenerator   selfObj=="+selfObj);
             Help.DebugLog("DoubleGifGenerator  0000000000");
 
-            selfGo = Instantiate(selfObj);
+            selfGo = selfObj != null ? Instantiate(selfObj) : null;
             Help.DebugLog("DoubleGifGenerator  1111111111");
-            otherGo = Instantiate(otherObj);
+            otherGo = otherObj != null ? Instantiate(otherObj) : null;
             Help.DebugLog("DoubleGifGenerator 22222");
-            otherGo.SetActive(false);
+            if (otherGo != null)
+            {
+                otherGo.SetActive(false);
+            }
 
             if (selfGo == null || otherGo == null)
             {
