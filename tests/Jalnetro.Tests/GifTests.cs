@@ -293,6 +293,27 @@ namespace Jalnetro.Tests
             Send("DoubleGifGenerator", "MargeDoubleGifFromNative", mOtherJson);
             Assert.True(Until("_unityReloadData " + folder));
             Assert.True(Has("_margeGifFromNativeError MargeDoubleGifFromNative is busy now"));
+
+            // A request of another kind is refused too, also one to the other generator that would clear this one's data.
+            string gif = Answer("gif_afraid_001", "out"), hug = Path.Combine(data, "double");
+            NextWhileBusy("GifGenerator", "MargeGifFromNative", "GifGenerator", "Marge1_1GIFFromNative", gif);
+            NextWhileBusy("GifGenerator", "Marge1_1GIFFromNative", "GifGenerator", "MargeGifFromNative", gif + "/share.gif");
+            NextWhileBusy("GifGenerator", "MargeGifFromNative", "DoubleGifGenerator", "MargeDoubleGifFromNative", gif);
+            Answer("gif_hug_001", "double");
+            NextWhileBusy("DoubleGifGenerator", "MargeDoubleGifFromNative", "GifGenerator", "MargeGifFromNative", hug);
+            NextWhileBusy("DoubleGifGenerator", "MargeDoubleGifFromNative", "DoubleGifGenerator", "MargeDouble1_1GIFFromNative", hug);
+            NextWhileBusy("DoubleGifGenerator", "MargeDouble1_1GIFFromNative", "DoubleGifGenerator", "MargeDoubleGifFromNative", hug + "/share.gif");
+        }
+
+        /// <summary>Sends the second request while the first runs: it is refused with one error, and the first reports its result.</summary>
+        private void NextWhileBusy(string first, string firstMethod, string second, string secondMethod, string result)
+        {
+            mCalls.Clear();
+            Send(first, firstMethod, first == "GifGenerator" ? "x" : mOtherJson);
+            Host.RunFrames(3);
+            Send(second, secondMethod, second == "GifGenerator" ? "x" : mOtherJson);
+            Assert.True(Until("_unityReloadData " + result), first + "." + firstMethod + " then " + second + "." + secondMethod);
+            Assert.Single(mCalls.Where(c => c.StartsWith("native: _margeGifFromNativeError")));
         }
 
         /// <summary>A double GIF without the other's bundle answers its error; with the bundle there, the next requests render.</summary>

@@ -247,6 +247,14 @@ namespace Jalnetro.GIF
         }
 
         /// <summary>
+        /// True while a double GIF or a double 1:1 render of this generator runs.
+        /// </summary>
+        public bool IsRendering()
+        {
+            return mGifIsGeneratoring || mBRenderMP4Now;
+        }
+
+        /// <summary>
         /// Raises the pre load scene event.
         /// </summary>
         /// <param name="sceneName">Scene name.</param>
@@ -268,7 +276,7 @@ namespace Jalnetro.GIF
         public void MargeDouble1_1GIFFromNative(string otherJson)
 		{
             Help.DebugLog("--hello--- MargeDouble1_1MP4FromNative : " + otherJson);
-            if (mBRenderMP4Now)
+            if (IsRendering())
             {
                 HomeNative._margeGifFromNativeError("MargeDouble1_1MP4FromNative MP4 Rending now ..");
                 return;
@@ -320,8 +328,9 @@ namespace Jalnetro.GIF
             HomeNative._margeDoubleGifFromNativeReceived(gifBundle);
 
             // Every refusal or failure reports an error and also calls _unityReloadData with an
-            // empty string, which signals no result.
-            if ( mGifIsGeneratoring )
+            // empty string, which signals no result. A request is refused while this generator or
+            // the single one renders, as it would clear their data.
+            if ( IsRendering() || mGifGenerator.IsRendering() )
 			{
 				HomeNative._margeGifFromNativeError ("MargeDoubleGifFromNative is busy now");
 				HomeNative._unityReloadData(string.Empty);

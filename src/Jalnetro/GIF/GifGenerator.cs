@@ -113,6 +113,14 @@ namespace Jalnetro.GIF
         }
 
         /// <summary>
+        /// True while a GIF or a 1:1 render of this generator runs.
+        /// </summary>
+        public bool IsRendering()
+        {
+            return mGifIsGeneratoring || mBRenderMP4Now;
+        }
+
+        /// <summary>
         /// D starts a GIF render for the scene "afraid_001" and Z starts a 1:1 render for it.
         /// </summary>
         void Update()
@@ -135,14 +143,13 @@ namespace Jalnetro.GIF
         GameObject mMp4Maker = null;
 
         /// <summary>
-        /// Rejects a new request while an MP4 render is flagged. Otherwise it cancels any GIF
-        /// recording first. The flag is cleared by MP4RenderEnd, or here when no MovieGenerator is
-        /// found.
+        /// Rejects a new request while a GIF or an MP4 render of this generator runs. The MP4 flag
+        /// is cleared by MP4RenderEnd, or here when no MovieGenerator is found.
         /// </summary>
         public void Marge1_1GIFFromNative(string path)
         {
             Debug.LogError("Marge1_1GIFFromNative == start");
-            if (mBRenderMP4Now)
+            if (IsRendering())
             {
                 HomeNative._margeGifFromNativeError("Marge1_1GIFFromNative Rending now ..");
                 Debug.LogError("Marge1_1GIFFromNative Rending now ..");
@@ -187,15 +194,16 @@ namespace Jalnetro.GIF
 
         /// <summary>
         /// Entry point from the host. The "received" notice is sent before the busy check, so even
-        /// a rejected request gets it. Every failure path clears the busy flag and sends an error,
-        /// then an empty reload string.
+        /// a rejected request gets it; a request is rejected while this generator or the double one
+        /// renders, as it would clear their data. Every failure path clears the busy flag and sends
+        /// an error, then an empty reload string.
         /// </summary>
         public void MargeGifFromNative(string path)
         {
             string sss = HomeNative._getCurrentGifBundlePath();
             HomeNative._margeGifFromNativeReceived(sss);
 
-            if(mGifIsGeneratoring)
+            if(IsRendering() || mDoubleGifGenerator.IsRendering())
             {
                 HomeNative._margeGifFromNativeError("MargeGifFromNative is busy now");
                 HomeNative._unityReloadData(string.Empty);
