@@ -335,9 +335,11 @@ namespace Jalnetro.Tests
             Assert.True(Until("_unityReloadData " + folder));
         }
 
-        /// <summary>A double movie missing its scenarios answers an empty path to its caller, and the next one renders.</summary>
-        [Fact]
-        public void ADoubleMovieMissingItsScenariosAnswersEmptyAndTheNextRenders()
+        /// <summary>A double movie missing my character or its scenarios answers an empty path to its caller, and the next one renders.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ADoubleMovieMissingAPieceAnswersEmptyAndTheNextRenders(bool scenarios)
         {
             // Bundles of the scenario's names that hold scenarios named otherwise.
             Directory.CreateDirectory(Path.Combine(mBundles, "gif_noasset_002"));
@@ -350,10 +352,12 @@ namespace Jalnetro.Tests
             Host.RunFrame();
             var movie = Object.FindObjectOfType<DoubleMovieGenerator>();
             var results = new List<string>();
-            Answer("gif_noasset_002", "double");
+            if (scenarios) Answer("gif_noasset_002", "double");
+            else File.Delete(mUserJson);
             movie.MargeDouble1_1FromNative(mOtherJson, results.Add);
             Assert.True(RunUntil(() => results.Count == 1));
 
+            File.WriteAllText(mUserJson, MALE);
             string folder = Answer("gif_hug_001", "double");
             movie.MargeDouble1_1FromNative(mOtherJson, results.Add);
             Assert.True(RunUntil(() => results.Count == 2));

@@ -228,6 +228,7 @@ namespace Jalnetro.GIF
             Help.JsonToDictionary(charaterDictionary);
             if (charaterDictionary.Count == 0)
             {
+                mBMakeMP4Now = false;
                 HomeNative._margeGifFromNativeError("MargeDouble16_9FromNative gif人物组装无资源");
                 if (mRenderMP4Result != null)
                 {
