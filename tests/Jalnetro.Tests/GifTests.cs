@@ -316,6 +316,32 @@ namespace Jalnetro.Tests
             Assert.Single(mCalls.Where(c => c.StartsWith("native: _margeGifFromNativeError")));
         }
 
+        /// <summary>A movie request while one renders answers its own caller an empty path; the running one's caller gets the file.</summary>
+        [Fact]
+        public void AMovieRequestWhileOneRendersAnswersItsOwnCaller()
+        {
+            Host.LoadScene("movie");
+            Host.RunFrame();
+            var movie = Object.FindObjectOfType<MovieGenerator>();
+            var doubleMovie = Object.FindObjectOfType<DoubleMovieGenerator>();
+            List<string> first = new List<string>(), second = new List<string>();
+            string folder = Answer("gif_cheer_002", "out");
+            movie.Marge1_1MP4FromNative("x", first.Add);
+            Host.RunFrames(3);
+            movie.Marge16_9MP4FromNative("x", second.Add);
+            Assert.True(RunUntil(() => first.Count == 1));
+            Assert.Equal(new[] { folder + "/share.mp4" }, first);
+            Assert.Equal(new[] { "" }, second);
+
+            folder = Answer("gif_hug_001", "double");
+            doubleMovie.MargeDouble1_1FromNative(mOtherJson, first.Add);
+            Host.RunFrames(3);
+            doubleMovie.MargeDouble16_9FromNative(mOtherJson, second.Add);
+            Assert.True(RunUntil(() => first.Count == 2));
+            Assert.Equal(folder + "/share.mp4", first[1]);
+            Assert.Equal(new[] { "", "" }, second);
+        }
+
         /// <summary>A double GIF without the other's bundle answers its error; with the bundle there, the next requests render.</summary>
         [Fact]
         public void ADoubleGifMissingTheOthersBundleAnswersItsErrorAndLaterRequestsRender()

@@ -142,7 +142,7 @@ namespace Jalnetro.GIF
         }
 
         public void MargeDouble1_1FromNative(string otherJson,Action<string> result) {
-            if (result != null)
+            if (result != null && !mBMakeMP4Now)
             {
                 mRenderMP4Result = result;
             }
@@ -153,9 +153,9 @@ namespace Jalnetro.GIF
             if (mBMakeMP4Now)
             {
                 HomeNative._margeGifFromNativeError("MargeDouble1_1FromNative gif rending now..");
-                if (mRenderMP4Result != null)
+                if (result != null)
                 {
-                    mRenderMP4Result(string.Empty);
+                    result(string.Empty);
                 }
                 return;
             }
@@ -187,7 +187,7 @@ namespace Jalnetro.GIF
 
         public void MargeDouble16_9FromNative(string otherJson,Action<string> result)
         {
-            if (result != null)
+            if (result != null && !mBMakeMP4Now)
             {
                 mRenderMP4Result = result;
             }
@@ -198,9 +198,9 @@ namespace Jalnetro.GIF
             if (mBMakeMP4Now)
             {
                 HomeNative._margeGifFromNativeError("MargeDouble16_9FromNative gif rending now..");
-                if (mRenderMP4Result != null)
+                if (result != null)
                 {
-                    mRenderMP4Result(string.Empty);
+                    result(string.Empty);
                 }
                 return;
             }

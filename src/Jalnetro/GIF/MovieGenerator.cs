@@ -106,8 +106,8 @@ namespace Jalnetro.GIF
         IClock recordingClock;
 
         /// <summary>
-        /// Static and only overwritten by a non-null callback, so a call without a callback reports
-        /// to whichever callback was registered last.
+        /// Static and only overwritten by the non-null callback of a request that is taken, so a
+        /// taken call without a callback reports to whichever callback was registered last.
         /// </summary>
         static Action<string> mRenderMP4Result;
 
@@ -152,20 +152,20 @@ namespace Jalnetro.GIF
 
         public void Marge1_1MP4FromNative(string path, Action<string> result)
         {
-            if (result != null)
+            if (result != null && !mBMakeMP4Now)
             {
                 mRenderMP4Result = result;
             }
 
             Help.DebugLog("--hello--- Marge1_1MP4FromNative : " + path);
-            // Only one render runs at a time; a second request fails at once with an empty path
-            // rather than queueing.
+            // Only one render runs at a time; a second request fails at once with an empty path to
+            // its own callback rather than queueing.
             if (mBMakeMP4Now)
             {
                 HomeNative._margeGifFromNativeError("Marge1_1MP4FromNative MP4 Rending now ..");
-                if(mRenderMP4Result != null)
+                if (result != null)
                 {
-                    mRenderMP4Result(string.Empty);
+                    result(string.Empty);
                 }
                 return;
             }
@@ -201,7 +201,7 @@ namespace Jalnetro.GIF
 
         public void Marge16_9MP4FromNative(string path, Action<string> result)
         {
-            if (result != null)
+            if (result != null && !mBMakeMP4Now)
             {
                 mRenderMP4Result = result;
             }
@@ -209,9 +209,9 @@ namespace Jalnetro.GIF
             if (mBMakeMP4Now)
             {
                 HomeNative._margeGifFromNativeError("Marge16_9MP4FromNative MP4 Rending now ..");
-                if (mRenderMP4Result != null)
+                if (result != null)
                 {
-                    mRenderMP4Result(string.Empty);
+                    result(string.Empty);
                 }
                 return;
             }
