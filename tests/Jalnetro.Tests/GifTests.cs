@@ -316,6 +316,36 @@ namespace Jalnetro.Tests
             Assert.Single(mCalls.Where(c => c.StartsWith("native: _margeGifFromNativeError")));
         }
 
+        /// <summary>The movie makers record a GIF only for a GIF request: the MP4 requests after one record MP4s.</summary>
+        [Fact]
+        public void MovieRequestsAfterAGifOneRecordMp4s()
+        {
+            Host.LoadScene("movie");
+            Host.RunFrame();
+            var movie = Object.FindObjectOfType<MovieGenerator>();
+            var doubleMovie = Object.FindObjectOfType<DoubleMovieGenerator>();
+            var results = new List<string>();
+            string folder = Answer("gif_cheer_002", "out");
+            movie.Marge1_1GIFFromNative("x", results.Add);
+            Assert.True(RunUntil(() => results.Count == 1));
+            movie.Marge16_9MP4FromNative("x", results.Add);
+            Assert.True(RunUntil(() => results.Count == 2));
+            Assert.StartsWith("RGBA 720 1280 ", File.ReadLines(results[1]).First());
+            movie.Marge1_1MP4FromNative("x", results.Add);
+            Assert.True(RunUntil(() => results.Count == 3));
+            Assert.StartsWith("RGBA 720 720 ", File.ReadLines(results[2]).First());
+
+            string hug = Answer("gif_hug_001", "double");
+            doubleMovie.MargeDouble1_1GIFFromNative(mOtherJson, results.Add);
+            Assert.True(RunUntil(() => results.Count == 4));
+            doubleMovie.MargeDouble16_9FromNative(mOtherJson, results.Add);
+            Assert.True(RunUntil(() => results.Count == 5));
+            Assert.StartsWith("RGBA 720 1280 ", File.ReadLines(results[4]).First());
+            doubleMovie.MargeDouble1_1FromNative(mOtherJson, results.Add);
+            Assert.True(RunUntil(() => results.Count == 6));
+            Assert.Equal(new[] { folder + "/share.gif", folder + "/share.mp4", folder + "/share.mp4", hug + "/share.gif", hug + "/share.mp4", hug + "/share.mp4" }, results);
+        }
+
         /// <summary>A movie request while one renders answers its own caller an empty path; the running one's caller gets the file.</summary>
         [Fact]
         public void AMovieRequestWhileOneRendersAnswersItsOwnCaller()

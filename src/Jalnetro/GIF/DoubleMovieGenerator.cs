@@ -137,8 +137,9 @@ namespace Jalnetro.GIF
         }
 
         public void MargeDouble1_1GIFFromNative(string otherJson, Action<string> result) {
-            mBUseForGIF = true;
+            mBAskForGIF = true;
             MargeDouble1_1FromNative(otherJson, result);
+            mBAskForGIF = false;
         }
 
         public void MargeDouble1_1FromNative(string otherJson,Action<string> result) {
@@ -161,6 +162,7 @@ namespace Jalnetro.GIF
             }
             StopMP4Recording();
             mBMakeMP4Now = true;
+            mBUseForGIF = mBAskForGIF;
             mRender16_9Now = false;
 
             mObject16_9.SetActive(false);
@@ -207,6 +209,7 @@ namespace Jalnetro.GIF
 
             StopMP4Recording();
             mBMakeMP4Now = true;
+            mBUseForGIF = false;
             mRender16_9Now = true;
 
             mObject16_9.SetActive(true);
@@ -468,6 +471,7 @@ namespace Jalnetro.GIF
 
         private double mTimeStart;
         private bool mBUseForGIF;
+        private bool mBAskForGIF;
         public Camera movieCamera;
         private bool mBStartRecordingVideoNow = false;
 

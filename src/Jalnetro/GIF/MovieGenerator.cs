@@ -98,6 +98,7 @@ namespace Jalnetro.GIF
         double mTimeStart;
 
         bool mBUseForGIF = false;
+        bool mBAskForGIF = false;
 
         Dictionary<string, string> mCharaterDictionary;
         bool bNeedDeleteUser = false;
@@ -140,14 +141,15 @@ namespace Jalnetro.GIF
         }
 
         /// <summary>
-        /// Sets GIF mode and never clears it, so every later 1:1 or 16:9 request on this instance
-        /// also records a GIF.
+        /// A 1:1 request that records a GIF. GIF mode is set only when the request is taken, and
+        /// each later request sets its own mode.
         /// </summary>
         public void Marge1_1GIFFromNative(string path, Action<string> result)
         {
             Help.DebugLog("--hello--- Marge1_1GIFFromNative : " + path);
-            mBUseForGIF = true;
+            mBAskForGIF = true;
             Marge1_1MP4FromNative(path, result);
+            mBAskForGIF = false;
         }
 
         public void Marge1_1MP4FromNative(string path, Action<string> result)
@@ -174,6 +176,7 @@ namespace Jalnetro.GIF
             // the flags are set, since StopMP4Recording also resets mBMakeMP4Now.
             StopMP4Recording();
             mBMakeMP4Now = true;
+            mBUseForGIF = mBAskForGIF;
             mRender16_9Now = false;
 
             mObject16_9.SetActive(false);
@@ -217,6 +220,7 @@ namespace Jalnetro.GIF
             }
             StopMP4Recording();
             mBMakeMP4Now = true;
+            mBUseForGIF = false;
             mRender16_9Now = true;
             mObject16_9.SetActive(true);
             mObject1_1.SetActive(false);
