@@ -346,6 +346,31 @@ namespace Jalnetro.Tests
             Assert.Equal(new[] { folder + "/share.gif", folder + "/share.mp4", folder + "/share.mp4", hug + "/share.gif", hug + "/share.mp4", hug + "/share.mp4" }, results);
         }
 
+        /// <summary>Escape starts a 16:9 render, but not on Android, where it is the device's back button.</summary>
+        [Fact]
+        public void TheBackButtonStartsNoMovie()
+        {
+            Host.LoadScene("movie");
+            Host.RunFrame();
+            string folder = Answer("gif_cheer_002", "out");
+            try
+            {
+                foreach (RuntimePlatform platform in new[] { RuntimePlatform.Android, RuntimePlatform.IPhonePlayer })
+                {
+                    Application.platform = platform;
+                    Input.SetKey(KeyCode.Escape, true);
+                    Host.RunFrame();
+                    Input.SetKey(KeyCode.Escape, false);
+                    Host.RunFrames(60);
+                    Assert.Equal(platform != RuntimePlatform.Android, File.Exists(folder + "/share.mp4"));
+                }
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.IPhonePlayer;
+            }
+        }
+
         /// <summary>A movie request while one renders answers its own caller an empty path; the running one's caller gets the file.</summary>
         [Fact]
         public void AMovieRequestWhileOneRendersAnswersItsOwnCaller()

@@ -115,8 +115,8 @@ namespace Jalnetro.GIF
         void Update()
         {
             // Editor and keyboard shortcuts that start a render with fixed clip names and no
-            // callback.
-            if (Input.GetKeyDown(KeyCode.Escape))
+            // callback. On Android, Escape is the device's back button, so it starts none there.
+            if (Input.GetKeyDown(KeyCode.Escape) && Application.platform != RuntimePlatform.Android)
             {
                 currGifName = "context_fatherday_002";
                 Marge16_9MP4FromNative("context_fatherday_002", null);
