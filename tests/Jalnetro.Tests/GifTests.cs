@@ -346,6 +346,33 @@ namespace Jalnetro.Tests
             Assert.Equal(new[] { folder + "/share.gif", folder + "/share.mp4", folder + "/share.mp4", hug + "/share.gif", hug + "/share.mp4", hug + "/share.mp4" }, results);
         }
 
+        /// <summary>A movie's render textures, the preview's and the movie camera's, are destroyed when it ends.</summary>
+        [Fact]
+        public void AMoviesRenderTexturesAreDestroyedWhenItEnds()
+        {
+            Host.LoadScene("movie");
+            Host.RunFrame();
+            var movie = Object.FindObjectOfType<MovieGenerator>();
+            var doubleMovie = Object.FindObjectOfType<DoubleMovieGenerator>();
+            var results = new List<string>();
+            Answer("gif_cheer_002", "out");
+            movie.Marge1_1MP4FromNative("x", results.Add);
+            Assert.True(RunUntil(() => movie.movieCamera.targetTexture != null));
+            Texture preview = movie.movieImage1_1.texture, video = movie.movieCamera.targetTexture;
+            Assert.True(RunUntil(() => results.Count == 1));
+            Host.RunFrame();
+            Assert.True(preview == null && video == null);
+
+            Answer("gif_hug_001", "double");
+            doubleMovie.MargeDouble16_9FromNative(mOtherJson, results.Add);
+            Assert.True(RunUntil(() => doubleMovie.movieCamera.targetTexture != null));
+            preview = doubleMovie.movieImage16_9.texture;
+            video = doubleMovie.movieCamera.targetTexture;
+            Assert.True(RunUntil(() => results.Count == 2));
+            Host.RunFrame();
+            Assert.True(preview == null && video == null);
+        }
+
         /// <summary>Escape starts a 16:9 render, but not on Android, where it is the device's back button.</summary>
         [Fact]
         public void TheBackButtonStartsNoMovie()

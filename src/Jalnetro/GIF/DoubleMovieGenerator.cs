@@ -601,6 +601,7 @@ namespace Jalnetro.GIF
                 mVideoRecorder.Dispose();
                 NatCorder.StopRecording();
             }
+            Destroy(movieCamera.targetTexture);
             mBMakeMP4Now = false;
             mBStartRecordingVideoNow = false;
             Singleton.GetInstance().mBGIFRenderNow = false;
@@ -624,6 +625,11 @@ namespace Jalnetro.GIF
             }
             if (selfGo)
             {
+                Camera camera = selfGo.transform.GetComponentInChildren<Camera>();
+                if (camera != null)
+                {
+                    Destroy(camera.targetTexture);
+                }
                 Destroy(selfGo);
                 selfGo = null;
             }

@@ -600,8 +600,8 @@ namespace Jalnetro.GIF
 
         /// <summary>
         /// Also the reset used before each render: disposes the camera recorder before stopping
-        /// NatCorder, clears the busy flags, stops playback, destroys the spawned scenario and
-        /// stops every coroutine on this component.
+        /// NatCorder, destroys the render textures, clears the busy flags, stops playback,
+        /// destroys the spawned scenario and stops every coroutine on this component.
         /// </summary>
         public void StopMP4Recording()
         {
@@ -610,6 +610,7 @@ namespace Jalnetro.GIF
                 mVideoRecorder.Dispose();
                 NatCorder.StopRecording();
             }
+            Destroy(movieCamera.targetTexture);
             Help.DebugLog("Stop MP4 recording...");
             mBStartRecordingVideoNow = false;
             mBMakeMP4Now = false;
@@ -623,6 +624,11 @@ namespace Jalnetro.GIF
             
             if (mGo)
             {
+                Camera camera16_9 = mGo.transform.GetComponentInChildren<Camera>();
+                if (camera16_9 != null)
+                {
+                    Destroy(camera16_9.targetTexture);
+                }
                 Destroy(mGo);
                 mGo = null;
             }
