@@ -299,6 +299,8 @@ namespace Jalnetro.GIF
                 HomeNative._margeGifFromNativeError("MargeDouble1_1MP4FromNative MovieGenerator is null ..");
                 // Cleared on failure, otherwise no later MP4 request would be accepted.
                 mBRenderMP4Now = false;
+                Destroy(mMp4Maker);
+                mMp4Maker = null;
                 return;
             }
         }

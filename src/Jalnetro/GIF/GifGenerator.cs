@@ -175,6 +175,8 @@ namespace Jalnetro.GIF
                 HomeNative._margeGifFromNativeError("Marge1_1GIFFromNative MovieGenerator is null ..");
                 Debug.LogError("Marge1_1GIFFromNative MovieGenerator is null ..");
                 mBRenderMP4Now = false;
+                Destroy(mMp4Maker);
+                mMp4Maker = null;
                 return;
             }
         }
