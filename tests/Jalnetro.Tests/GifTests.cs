@@ -424,18 +424,18 @@ namespace Jalnetro.Tests
             Assert.Equal(new[] { "", "" }, second);
         }
 
-        /// <summary>A double GIF without the other's bundle answers its error; with the bundle there, the next requests render.</summary>
+        /// <summary>A double GIF without the other's bundle answers its error, and the next requests render.</summary>
         [Fact]
-        public void ADoubleGifMissingTheOthersBundleAnswersItsErrorAndLaterRequestsRender()
+        public void ADoubleGifMissingTheOthersBundleAnswersItsErrorAndTheNextRequestsRender()
         {
-            string other = Path.Combine(mBundles, "gif_hug_001", "r_female_gif_hug_001");
-            File.Delete(other);
-            string folder = Answer("gif_hug_001", "double");
+            Directory.CreateDirectory(Path.Combine(mBundles, "half", "gif_hug_001"));
+            File.WriteAllText(Path.Combine(mBundles, "half", "gif_hug_001", "l_male_gif_hug_001"), "bundle");
+            Answer(Path.Combine("half", "gif_hug_001"), "half");
             Send("DoubleGifGenerator", "MargeDoubleGifFromNative", mOtherJson);
             Assert.True(Until("_margeGifFromNativeError MargeDoubleGifFromNative 我的资源是空的"));
             Assert.True(Until("_unityReloadData"));
 
-            File.WriteAllText(other, "bundle");
+            string folder = Answer("gif_hug_001", "double");
             Send("DoubleGifGenerator", "MargeDoubleGifFromNative", mOtherJson);
             Assert.True(Until("_unityReloadData " + folder));
             folder = Answer("gif_afraid_001", "out");

@@ -470,6 +470,7 @@ namespace Jalnetro.GIF
                 if (selfBundle == null || otherBundle == null)
                 {
                     Help.DebugLog("我的资源是空的");
+                    Help.clearPlayerBundleListSource();
                     mGifIsGeneratoring = false;
                     HomeNative._margeGifFromNativeError("MargeDoubleGifFromNative 我的资源是空的");
                     HomeNative._unityReloadData(string.Empty);
