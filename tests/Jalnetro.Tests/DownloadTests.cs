@@ -37,6 +37,17 @@ namespace Jalnetro.Tests
             Assert.True(RunUntil(() => { mCalls.AddRange(Native()); return Called(mCalls.ToArray(), "_unityDownloadDataStatus"); }, NET_FRAMES));
         }
 
+        /// <summary>Points the game at a port of this machine that nobody answers; returns the URL it had.</summary>
+        private static string PointTheServerAtAClosedPort()
+        {
+            string url = JalneTroInterface.SERVER_URL;
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            JalneTroInterface.SERVER_URL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/";
+            closed.Stop();
+            return url;
+        }
+
         [Fact]
         public void DownloadsTheFeaturesThenAppliesAndSavesTheProfile()
         {
@@ -76,11 +87,7 @@ namespace Jalnetro.Tests
         {
             Host.LoadScene("Download");
             Assert.True(RunUntil(() => AssetDownloader.instance.manifestReady, NET_FRAMES));
-            string url = JalneTroInterface.SERVER_URL;
-            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            closed.Start();
-            JalneTroInterface.SERVER_URL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/";
-            closed.Stop();
+            string url = PointTheServerAtAClosedPort();
             try
             {
                 GameObject.Find("DownloadManager").SendMessage("DownloadCharacterFeatures", PROFILE);
@@ -160,11 +167,7 @@ namespace Jalnetro.Tests
             int retries = 0;
             Application.LogCallback count = (condition, stack, type) => { if (condition.Contains("retry")) retries++; };
             Application.logMessageReceived += count;
-            string url = JalneTroInterface.SERVER_URL;
-            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            closed.Start();
-            JalneTroInterface.SERVER_URL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/";
-            closed.Stop();
+            string url = PointTheServerAtAClosedPort();
             try
             {
                 DownloadProcess process = downloader.DownloadAssets(new[] { task });
