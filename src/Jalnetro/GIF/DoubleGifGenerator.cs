@@ -286,8 +286,7 @@ namespace Jalnetro.GIF
             // Set before the maker starts so a second request arriving meanwhile is refused.
             mBRenderMP4Now = true;
             // start generate mp4
-            GameObject mp4Maker = (GameObject)Instantiate(mMP4MakerPrefab);
-            mMp4Maker = mp4Maker;
+            mMp4Maker = Instantiate(mMP4MakerPrefab);
             DoubleMovieGenerator movieGenerator = mMp4Maker.GetComponentInChildren<DoubleMovieGenerator>();
             if (movieGenerator != null)
             {
@@ -415,7 +414,7 @@ namespace Jalnetro.GIF
             if (!doubleCharater)
             {
                 Help.DebugLog("DoubleGifGenerator:PlayerPrefs.HasKey啦啦啦啦啦啦");
-                doubleCharater = Instantiate(doubleCharacterPre) as GameObject;
+                doubleCharater = Instantiate(doubleCharacterPre);
                 yield return new WaitForSeconds(0.1f);
             }
             else
@@ -424,8 +423,7 @@ namespace Jalnetro.GIF
                 doubleCharater.SetActive(true);
             }
             Help.DebugLog("DoubleGifGenerator:PlayerPrefs.HasKey啊啊啊啊啊啊");
-            AssembleDoubleCharacter assembleDoubleCharacter = doubleCharater.GetComponent<AssembleDoubleCharacter>();
-            mAssembleDoubleCharacter = assembleDoubleCharacter;
+            mAssembleDoubleCharacter = doubleCharater.GetComponent<AssembleDoubleCharacter>();
             // Recording continues only when the other avatar has finished building, through
             // CreateOtherCharatorEnd.
             mAssembleDoubleCharacter.initOtherCharacter(otherJsonPath, CreateOtherCharatorEnd);
@@ -623,8 +621,7 @@ namespace Jalnetro.GIF
         /// </summary>
         string GetBundlePath(string gifBundleName)
         {
-            string _assetType = "/" + gifBundleName;
-            string filePath = HomeNative._getCurrentGifBundlePath() + _assetType;
+            string filePath = HomeNative._getCurrentGifBundlePath() + "/" + gifBundleName;
             currSaveGifFolder = HomeNative._getCurrentRenderGifSaveFolder();
 
             // Convert.ToInt32 throws if the native value is not a number.

@@ -49,9 +49,9 @@ namespace Jalnetro.GIF
 
         private string[] mAssetIDs;
 
-        private int frame_rate = 15;
-        private int texture_width = 450;
-        private int texture_height = 450;
+        private int frame_rate = FRAME_RATE;
+        private int texture_width = TEXTURE_WIDTH;
+        private int texture_height = TEXTURE_HEIGHT;
 
         private JsonData gifitJsonData;
         private string currGifName;
@@ -148,8 +148,8 @@ namespace Jalnetro.GIF
                 mRenderMP4Result = result;
             }
 
-            string gifpath1 = HomeNative._getCurrentGifBundlePath();
-            HomeNative._margeDoubleGifFromNativeReceived(gifpath1);
+            string gifBundlePath = HomeNative._getCurrentGifBundlePath();
+            HomeNative._margeDoubleGifFromNativeReceived(gifBundlePath);
 
             if (mBMakeMP4Now)
             {
@@ -194,8 +194,8 @@ namespace Jalnetro.GIF
                 mRenderMP4Result = result;
             }
 
-            string gifpath1 = HomeNative._getCurrentGifBundlePath();
-            HomeNative._margeDoubleGifFromNativeReceived(gifpath1);
+            string gifBundlePath = HomeNative._getCurrentGifBundlePath();
+            HomeNative._margeDoubleGifFromNativeReceived(gifBundlePath);
 
             if (mBMakeMP4Now)
             {
@@ -502,9 +502,8 @@ namespace Jalnetro.GIF
                 if (!NatCorder.IsRecording)
                 {
                     mTimeStart = getTimeMilliseconds();
-                    int fr = FRAME_RATE;
-                    VideoFormat _videFrameRate = new VideoFormat(mRecordWidth, mRecordHeight, fr, 5909759, 3);
-                    AudioFormat _audioFrameRate = AudioFormat.None;
+                    VideoFormat videoFormat = new VideoFormat(mRecordWidth, mRecordHeight, FRAME_RATE, 5909759, 3);
+                    AudioFormat audioFormat = AudioFormat.None;
 
                     Container _container = Container.MP4;
                     if (mBUseForGIF)
@@ -514,7 +513,7 @@ namespace Jalnetro.GIF
 
                     recordingClock = new RealtimeClock();
 
-                    NatCorder.StartRecording(_container, _videFrameRate, _audioFrameRate, RecordEndAndFileSaved);
+                    NatCorder.StartRecording(_container, videoFormat, audioFormat, RecordEndAndFileSaved);
                     mVideoRecorder = CameraRecorder.Create(movieCamera, recordingClock);
                 }
                 else
@@ -578,8 +577,7 @@ namespace Jalnetro.GIF
 
         string GetBundlePath(string gifBundleName)
         {
-            string bundlePath = "/" + gifBundleName;
-            string path = HomeNative._getCurrentGifBundlePath() + bundlePath;
+            string path = HomeNative._getCurrentGifBundlePath() + "/" + gifBundleName;
 
             currSaveGifFolder = HomeNative._getCurrentRenderGifSaveFolder();
 
@@ -664,8 +662,7 @@ namespace Jalnetro.GIF
         double getTimeMilliseconds()
         {
             double t = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
-            double totalMilliseconds = System.Math.Round(t);
-            return totalMilliseconds;
+            return System.Math.Round(t);
         }
 
 

@@ -162,7 +162,7 @@ namespace Jalnetro.GIF
             Debug.LogError("Marge1_1GIFFromNative == start 1");
             // This local hides the field. The field is set from it on the next line so that
             // StopMP4Recording and MP4RenderEnd can destroy the maker.
-            GameObject mMp4Maker = (GameObject)Instantiate(mMP4MakerPrefab);
+            GameObject mMp4Maker = Instantiate(mMP4MakerPrefab);
             this.mMp4Maker = mMp4Maker;
             MovieGenerator movieGenerator = mMp4Maker.GetComponentInChildren<MovieGenerator>();
             if (movieGenerator != null)
@@ -202,8 +202,8 @@ namespace Jalnetro.GIF
         /// </summary>
         public void MargeGifFromNative(string path)
         {
-            string sss = HomeNative._getCurrentGifBundlePath();
-            HomeNative._margeGifFromNativeReceived(sss);
+            string gifBundlePath = HomeNative._getCurrentGifBundlePath();
+            HomeNative._margeGifFromNativeReceived(gifBundlePath);
 
             if(IsRendering() || mDoubleGifGenerator.IsRendering())
             {
@@ -290,9 +290,7 @@ namespace Jalnetro.GIF
         IEnumerator myRecordGIF(string GifName)
         {
             Help.DebugLog("path文件目录==" + GifName);
-            string gifBundlePath = HomeNative._getCurrentGifBundlePath();
-
-            mGifBundlePath = gifBundlePath;
+            mGifBundlePath = HomeNative._getCurrentGifBundlePath();
 
             string[] strs = mGifBundlePath.Split('/');
             currGifName = strs[strs.Length - 1];

@@ -532,9 +532,8 @@ namespace Jalnetro.GIF
                 if (!NatCorder.IsRecording)
                 {
                     mTimeStart = getTimeMilliseconds();
-                    int fps = FRAME_RATE;
                     int bitrate = 5909759;
-                    VideoFormat videoFormat = new VideoFormat(mRecordWidth, mRecordHeight, fps, bitrate, 3);
+                    VideoFormat videoFormat = new VideoFormat(mRecordWidth, mRecordHeight, FRAME_RATE, bitrate, 3);
                     AudioFormat audioFormatNone = AudioFormat.None;
                     Container container = Container.MP4;
                     if (mBUseForGIF)
