@@ -36,7 +36,7 @@ namespace RenreVan
         public void StartClicked()
         {
             // Uses the same -90 degree yaw as ModelController.INIT_ROTATION_Y.
-            rotateParent.transform.localRotation = Quaternion.Euler(new Vector3(0, -90, 0));
+            rotateParent.transform.localRotation = Quaternion.Euler(new Vector3(0, ModelController.INIT_ROTATION_Y, 0));
             if (_kudanTracker.ArbiTrackIsTracking() == false)
             {
                 Help.DebugLog("-----start");

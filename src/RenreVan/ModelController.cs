@@ -20,7 +20,7 @@ namespace RenreVan
         public KudanTracker _kudanTracker;
         Quaternion floorOrientation;
         float InitialScale;
-        float moveSpeed;
+        float rotateSpeed;
         float rotateParentY;
 
         Vector3 rayToTargetPos;
@@ -42,7 +42,7 @@ namespace RenreVan
             // between them.
             EasyTouch.SetGesturePriority(EasyTouch.GesturePriority.Slips);
 
-            moveSpeed = 2.5f;
+            rotateSpeed = 2.5f;
 
             rayToTargetPos = rotateParent.transform.position;
 
@@ -149,9 +149,7 @@ namespace RenreVan
                 Help.DebugLog("dragEnd");
                 // Uses the accumulated drag point, not the final touch, so the anchor matches
                 // where the model was last drawn.
-                Vector2 moveTouches = trackPosition;
-
-                Ray floorRay = Camera.main.ScreenPointToRay(moveTouches);
+                Ray floorRay = Camera.main.ScreenPointToRay(trackPosition);
                 RaycastHit[] hits = Physics.RaycastAll(floorRay);
 
                 foreach (RaycastHit hit in hits)
@@ -195,7 +193,7 @@ namespace RenreVan
                 return;
             // Negating and multiplying by 2.5 turns a 10 degree twist into -25 degrees of world
             // yaw.
-            rotateParent.transform.Rotate(0, gesture.twistAngle * moveSpeed * -1, 0, Space.World);
+            rotateParent.transform.Rotate(0, gesture.twistAngle * rotateSpeed * -1, 0, Space.World);
             rotateParentY = rotateParent.transform.localRotation.eulerAngles.y;
 
 

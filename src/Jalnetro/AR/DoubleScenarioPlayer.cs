@@ -205,7 +205,7 @@ namespace Jalnetro.AR
             Debug.Log("PreLoadDoubleChar start == ");
             if (!doubleCharater)
             {
-                doubleCharater = Instantiate(doubleCharacterPre) as GameObject;
+                doubleCharater = Instantiate(doubleCharacterPre);
                 Debug.Log("PreLoadDoubleChar doubleCharater init == ");
             }
             else
@@ -234,9 +234,7 @@ namespace Jalnetro.AR
                 mDoublePlayerHander = hander;
             }
 
-            AssembleDoubleCharacter assembleDoubleCharacter = doubleCharater.GetComponent<AssembleDoubleCharacter>();
-
-            mAssembleDoubleCharacter = assembleDoubleCharacter;
+            mAssembleDoubleCharacter = doubleCharater.GetComponent<AssembleDoubleCharacter>();
 
             mAssembleDoubleCharacter.initOtherCharacter(otherJsonPath, CreateOtherEnd);
             Debug.Log("L_Character==" + mAssembleDoubleCharacter.L_Character);
@@ -270,11 +268,9 @@ namespace Jalnetro.AR
             mOtherInitAssembleCharacter = otherInitAssembleCharacter;
             Debug.Log("otherInitAssembleCharacter==" + otherInitAssembleCharacter);
 
-            Characters.Character selfCharacter = mInitAssembleCharacter.gameObject.GetComponent<Characters.Character>();
-            mSelfCharacter = selfCharacter;
+            mSelfCharacter = mInitAssembleCharacter.gameObject.GetComponent<Characters.Character>();
 
-            Characters.Character otherCharacter = mOtherInitAssembleCharacter.gameObject.GetComponent<Jalnetro.Characters.Character>();
-            mOtherCharacter = otherCharacter;
+            mOtherCharacter = mOtherInitAssembleCharacter.gameObject.GetComponent<Jalnetro.Characters.Character>();
 
             Debug.Log("initAssembleCharacter MysSex==" + initAssembleCharacter.MysSex);
             Debug.Log("otherInitAssembleCharacter MysSex==" + otherInitAssembleCharacter.MysSex);
@@ -344,8 +340,8 @@ namespace Jalnetro.AR
 
 
 
-            selfGo = selfObj != null ? Instantiate(selfObj) as GameObject : null;
-            otherGo = otherObj != null ? Instantiate(otherObj) as GameObject : null;
+            selfGo = selfObj != null ? Instantiate(selfObj) : null;
+            otherGo = otherObj != null ? Instantiate(otherObj) : null;
             // Both copies stay hidden until didPlay has parented and placed them, so they never
             // show for a frame at the origin.
             if (otherGo != null)

@@ -159,8 +159,8 @@ namespace Jalnetro.AR
 
             Ray ray = Camera.main.ScreenPointToRay(screenPosition);
             cam.nearClipPlane = near;
-            RaycastHit[] s = Physics.RaycastAll(ray);
-            foreach (var item in s)
+            RaycastHit[] hits = Physics.RaycastAll(ray);
+            foreach (var item in hits)
             {
                 if (item.collider == plane)
                 {
