@@ -136,17 +136,17 @@ namespace Jalnetro.Characters
         {
             SkinnedMeshRenderer eyeshape = null;
             SkinnedMeshRenderer[] eyechapes = GetComponentsInChildren<SkinnedMeshRenderer>();
-            foreach (var eyebrow in eyechapes)
+            foreach (var renderer in eyechapes)
             {
-                Debug.Log("meshName=====" + eyebrow.name);
-                if (eyebrow.sharedMaterial != null
-                    && eyebrow.sharedMaterial.shader.name.Equals("Jalnetro/Eye"))
+                Debug.Log("meshName=====" + renderer.name);
+                if (renderer.sharedMaterial != null
+                    && renderer.sharedMaterial.shader.name.Equals("Jalnetro/Eye"))
                 {
                     // Make the material become an instance
-                    Material material = eyebrow.material;
-                    eyebrow.sharedMaterial = material;
+                    Material material = renderer.material;
+                    renderer.sharedMaterial = material;
                     
-                    eyeshape = eyebrow;
+                    eyeshape = renderer;
 
                 }
             }

@@ -131,7 +131,7 @@ namespace Jalnetro.Characters
             var asset = ab.LoadAsset(ab_name) as Texture;
             if (asset != null)
             {
-                var mesh = asset as Texture2D;
+                var texture2D = asset as Texture2D;
                 lastMeshAb = ab;
                 lastGameObject = asset;
                 texture = asset;
@@ -142,7 +142,7 @@ namespace Jalnetro.Characters
                 }
                 else
                 {
-                    eyelash.sharedMaterial.SetTexture(TEXTURE_NAME, mesh);
+                    eyelash.sharedMaterial.SetTexture(TEXTURE_NAME, texture2D);
                     // UpdateColor looks up the renderer again; its material keeps the texture
                     // just set.
                     UpdateColor(currentAssetTypeColor);

@@ -23,8 +23,7 @@ namespace Jalnetro.Resources {
                 return null;
             }
 
-            AssetExtraData extraData = JsonUtility.FromJson<AssetExtraData>(metaData.extraInfo);
-            return extraData;
+            return JsonUtility.FromJson<AssetExtraData>(metaData.extraInfo);
         }
     }
 
@@ -367,13 +366,12 @@ namespace Jalnetro.Resources {
         /// Copies each feature so that later edits cannot change the undo snapshot.
         /// </summary>
         private CharacterProfile Clone() {
-            CharacterProfile instance = new CharacterProfile {
+            return new CharacterProfile {
                 sex = this.sex,
                 lastUpdateTime = this.lastUpdateTime,
                 hasSavedProfile = this.hasSavedProfile,
                 selectedFeatures = DeepCopyDesc(selectedFeatures)
             };
-            return instance;
         }
     }
 

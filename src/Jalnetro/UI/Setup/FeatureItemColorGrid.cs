@@ -127,12 +127,12 @@ namespace Jalnetro.UI.Setup
         /// </summary>
         protected override void UpdateContentSize(RectTransform lastItem)
         {
-            float itemHeight = lastItem.sizeDelta.x + GetComponent<HorizontalLayoutGroup>().spacing;
+            float itemWidth = lastItem.sizeDelta.x + GetComponent<HorizontalLayoutGroup>().spacing;
             // Example: items 40 wide with spacing 10 and 6 toggles give a content width of 300.
-            float contentHeight = itemHeight * mCreatedToggles.Count;
+            float contentWidth = itemWidth * mCreatedToggles.Count;
             RectTransform content = transform as RectTransform;
 
-            content.sizeDelta = new Vector2(contentHeight, content.sizeDelta.y);
+            content.sizeDelta = new Vector2(contentWidth, content.sizeDelta.y);
         }
 
         /// <summary>

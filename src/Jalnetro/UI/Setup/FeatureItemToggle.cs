@@ -15,8 +15,7 @@ namespace Jalnetro.UI.Setup
         protected override bool IsSelected()
         {
             FeatureDesc desc = CharacterProfile.instance.GetSelectedFeature(FeatureToggle.selectedFeature.bodyPart);
-            string selectedID = desc.assetID;
-            return selectedID == assetID;
+            return desc.assetID == assetID;
         }
 
         protected override void OnValueChanged(bool isOn)

@@ -106,16 +106,14 @@ namespace Jalnetro.UI.Setup
             for (int i = 0; i < colerArr.Length; i++)
             {
                 //取出r
-                JsonData r = colerArr[i] as JsonData;
-                Debug.Log("rrrrrrrrr=="+r["r"].ToJson());
-                float _r = System.Convert.ToSingle(r["r"].ToString());
-                float _g = System.Convert.ToSingle(r["g"].ToString());
-                float _b = System.Convert.ToSingle(r["b"].ToString());
-                float _a = System.Convert.ToSingle(r["a"].ToString());
+                JsonData colorData = colerArr[i] as JsonData;
+                Debug.Log("rrrrrrrrr=="+colorData["r"].ToJson());
+                float _r = System.Convert.ToSingle(colorData["r"].ToString());
+                float _g = System.Convert.ToSingle(colorData["g"].ToString());
+                float _b = System.Convert.ToSingle(colorData["b"].ToString());
+                float _a = System.Convert.ToSingle(colorData["a"].ToString());
                 //所以获取颜色明确
-                 Color32 colorNew = new Color32((byte)_r, (byte)_g, (byte)_b, (byte)_a);
-
-                colors[i] = colorNew; 
+                colors[i] = new Color32((byte)_r, (byte)_g, (byte)_b, (byte)_a);
              }
             //创建界面颜色
             CreateColorToggles(colors);
