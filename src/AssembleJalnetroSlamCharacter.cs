@@ -38,8 +38,7 @@ public class AssembleJalnetroSlamCharacter : MonoBehaviour {
     if (characterDictionary.ContainsKey(strColorKey)) {
       string mstrColorValue = characterDictionary[strColorKey];
       Help.DebugLog("AssetType.skincolor == "+mstrColorValue);
-      Color mColorSkin = Help.StringTOColol(mstrColorValue);
-      Singleton.GetInstance().mMySkinColor = mColorSkin;
+      Singleton.GetInstance().mMySkinColor = Help.StringTOColol(mstrColorValue);
     } else {
       Singleton.GetInstance().mMySkinColor = new Color(243f / 255f, 203f / 255f, 202f / 255f, 1);
     }
@@ -47,23 +46,23 @@ public class AssembleJalnetroSlamCharacter : MonoBehaviour {
 	 // If the dictionary is empty, no part is started and the end action is never called from
 	 // here.
 	 if (characterDictionary.Count>0) {
-      foreach (KeyValuePair<string, string> text in characterDictionary) {//给cha设置mesh数据
-        string bodyname = text.Value;
+      foreach (KeyValuePair<string, string> entry in characterDictionary) {//给cha设置mesh数据
+        string bodyname = entry.Value;
         string strbundleAssetBundleName = bodyname;
         if (strbundleAssetBundleName.StartsWith("http")) {
           Help.DebugLog("我的配置mesh==" + strbundleAssetBundleName);
           strbundleAssetBundleName = Help.GetCurrentAssetBunldeName(strbundleAssetBundleName);
         }
 
-        Help.DebugLog("保存key==" + text.Key + "     保存value==" + text.Value);
+        Help.DebugLog("保存key==" + entry.Key + "     保存value==" + entry.Value);
         // Keys are the sex name followed by an AssetType name, so the sex prefix is cut off to
         // leave the type; a key shorter than that prefix throws.
-        string sp = text.Key.Substring(MysSex.ToString().Length);
-        Help.DebugLog("sp====" + sp);
-        if (sp.ToString().Contains("color")) continue;//是颜色继续执行
+        string typeName = entry.Key.Substring(MysSex.ToString().Length);
+        Help.DebugLog("sp====" + typeName);
+        if (typeName.Contains("color")) continue;//是颜色继续执行
         // Enum.Parse throws on any suffix that is not an AssetType member, which ends the loop for
         // the remaining parts.
-        AssetType bodyType = (AssetType)System.Enum.Parse(typeof(AssetType), sp);
+        AssetType bodyType = (AssetType)System.Enum.Parse(typeof(AssetType), typeName);
         BodyTypeData bodyTypeData = new BodyTypeData();
         bodyTypeData._assetType = bodyType;
         bodyTypeData._character = this._Character;

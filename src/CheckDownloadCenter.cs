@@ -64,11 +64,11 @@ public class CheckDownloadCenter
 				
 				Help.DebugLog ("otherDictionary=="+mJsonDict.Count);
 
-				var keyStr = entry.Key.ToString();
-				var valueStr = entry.Value.ToString();
+				var keyStr = entry.Key;
+				var valueStr = entry.Value;
 
 				Help.DebugLog ("valueStr==="+valueStr);
-				if(entry.Key.ToString().Contains("color"))
+				if(entry.Key.Contains("color"))
 				{
 					continue;
 				}
@@ -76,7 +76,7 @@ public class CheckDownloadCenter
 				if(valueStr.StartsWith("http"))
 				{
 
-					string pathpath = Help.GetCurrentPlanfromAssetsBundleUrl (valueStr);
+					string bundleUrl = Help.GetCurrentPlanfromAssetsBundleUrl (valueStr);
 					var saveName = Help.GetSaveBundleName(entry.Value);
 
 					Help.DebugLog ("saveName=="+saveName);
@@ -193,10 +193,10 @@ public class CheckDownloadCenter
 
 				Help.DebugLog ("otherDictionary=="+mJsonDict.Count);
 
-				var keyStr = entry.Key.ToString();
-				var valueStr = entry.Value.ToString();
+				var keyStr = entry.Key;
+				var valueStr = entry.Value;
 				Help.DebugLog ("valueStr==="+valueStr);
-				if(entry.Key.ToString().Contains("color"))
+				if(entry.Key.Contains("color"))
 				{
 					continue;
 				}
@@ -206,7 +206,7 @@ public class CheckDownloadCenter
 				if(valueStr.StartsWith("http"))
 				{
 
-					string pathpath = Help.GetCurrentPlanfromAssetsBundleUrl (valueStr);
+					string bundleUrl = Help.GetCurrentPlanfromAssetsBundleUrl (valueStr);
 
 					var saveName = Help.GetSaveBundleName(entry.Value);
 
@@ -224,7 +224,7 @@ public class CheckDownloadCenter
 							iDownloadStartCount ++;
 
 
-							Jalnetro.NetWork.NetworkService.DownloadFileForOtherCharater ( pathpath, entry,
+							Jalnetro.NetWork.NetworkService.DownloadFileForOtherCharater ( bundleUrl, entry,
 								new System.Action<Dictionary<string,  object> >(AssetBunldeDownLoadResult),
 								new System.Action<float>(AssetBunldeLoadProgess),
 								Jalnetro.NetWork.ProgessType.augmenter,
@@ -244,7 +244,7 @@ public class CheckDownloadCenter
 							iDownloadStartCount ++;
 
 
-							Jalnetro.NetWork.NetworkService.DownloadFileForOtherCharater ( pathpath, entry,
+							Jalnetro.NetWork.NetworkService.DownloadFileForOtherCharater ( bundleUrl, entry,
 								new System.Action<Dictionary<string,  object> >(AssetBunldeDownLoadResult),
 								new System.Action<float>(AssetBunldeLoadProgess),
 								Jalnetro.NetWork.ProgessType.augmenter,
@@ -370,10 +370,10 @@ public class CheckDownloadCenter
 
 			Help.DebugLog ("otherDictionary=="+otherCharacrDictionary.Count);
 
-			var keyStr = entry.Key.ToString();
-			var valueStr = entry.Value.ToString();
+			var keyStr = entry.Key;
+			var valueStr = entry.Value;
 			Help.DebugLog ("valueStr==="+valueStr);
-			if(entry.Key.ToString().Contains("color"))
+			if(entry.Key.Contains("color"))
 			{
 				continue;
 			}
@@ -381,7 +381,7 @@ public class CheckDownloadCenter
 			if(valueStr.StartsWith("http"))
 			{
 
-				string pathpath = Help.GetCurrentPlanfromAssetsBundleUrl (valueStr);
+				string bundleUrl = Help.GetCurrentPlanfromAssetsBundleUrl (valueStr);
 
 				var saveName = Help.GetSaveBundleName(entry.Value);
 

@@ -26,9 +26,7 @@ public class ClearItem : MonoBehaviour {
         // indices of the children after it.
         for (int i = LastTransform.childCount - 1; i >= 0; i--)
         {
-            GameObject spGameObject = LastTransform.GetChild(i).gameObject;
-
-            DestroyImmediate(spGameObject);
+            DestroyImmediate(LastTransform.GetChild(i).gameObject);
 
             Debug.Log("删除特征图标=="+i);
         }

@@ -43,10 +43,10 @@ public class FeatureTypeInit : MonoBehaviour
         }
         Dictionary<string, string> Parameter = new Dictionary<string, string>();
         Parameter.Add("sex", sex);
-        NetworkService.PostHttpRequest(JalneTroInterface.GET_BODY_TYPE_LIST_INFO, Parameter, GetNewRsVersion, RequestFail);
+        NetworkService.PostHttpRequest(JalneTroInterface.GET_BODY_TYPE_LIST_INFO, Parameter, GetBodyTypeList, RequestFail);
     }
 
-    private void GetNewRsVersion(Dictionary<string, System.Object> RequestResultDic)
+    private void GetBodyTypeList(Dictionary<string, System.Object> RequestResultDic)
     {
         if (RequestResultDic.ContainsKey(JalneTroInterface.REQUESTRS))
         {
@@ -72,7 +72,7 @@ public class FeatureTypeInit : MonoBehaviour
         for (int i = 0; i < jd.Count; i++)
         {
             Debug.Log(jd[i]["normal_icon"] + "-" + jd[i]["pressed_icon"] + "-" + jd[i]["type"]);
-            go = Instantiate(featurePrefab, transform.position, Quaternion.identity) as GameObject;
+            go = Instantiate(featurePrefab, transform.position, Quaternion.identity);
             go.transform.SetParent(transform);
             go.transform.GetComponent<Toggle>().isOn = false;
             // The first toggle is switched on, so one body type is always selected when any exist.

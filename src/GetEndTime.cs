@@ -15,9 +15,8 @@ public class GetEndTime : MonoBehaviour
     {
         if (sprender != null)
         {
-            Sprite currentSprite = sprender.sprite;
             // This logs the current sprite on every frame while a SpriteRenderer is present.
-            Debug.Log(currentSprite);
+            Debug.Log(sprender.sprite);
         }
     }
 }

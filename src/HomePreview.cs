@@ -22,7 +22,7 @@ public class HomePreview : MonoBehaviour
     [HideInInspector]
     public bool UseActionTrigger = false;
 
-    private bool bNeedScaleLens = false;
+    private bool bLensScaled = false;
 
     public TriggerType CurrentTriggerType = TriggerType.ShowOnceAnimation;
     public ActionStartAndEndType CurrentStartAndEnd = ActionStartAndEndType.MouthOpenAndClose;
@@ -110,7 +110,7 @@ public class HomePreview : MonoBehaviour
     int ImageWidth = 720, ImageHeight = 1280;
 
     private DeviceOrientation currentDeviceOrientation = DeviceOrientation.Portrait;
-    private DeviceOrientation unknown = DeviceOrientation.Unknown;
+    private DeviceOrientation newDeviceOrientation = DeviceOrientation.Unknown;
     // Arrays for data we'll pas into C++ and get back
 
     float[] vertices = new float[MaxVertices*3];
@@ -221,7 +221,7 @@ public class HomePreview : MonoBehaviour
         {
             // The clone is dereferenced on the next line, so the later null check never guards
             // that access.
-            GameObject gameObject = GameObject.Instantiate(objTransforms[i].gameObject) as GameObject;
+            GameObject gameObject = GameObject.Instantiate(objTransforms[i].gameObject);
             gameObject.transform.parent = objTransforms[i].parent;
 
             if(gameObject != null)
@@ -376,9 +376,9 @@ public class HomePreview : MonoBehaviour
     void Update()
     {
         // Runs only on the first Update, applying the lens scale again after the scene has loaded.
-        if(!bNeedScaleLens)
+        if(!bLensScaled)
         {
-            bNeedScaleLens = true;
+            bLensScaled = true;
             setLensModelSize();
         }
         if (!Singleton.GetInstance().bLensRunNow)
@@ -395,11 +395,11 @@ public class HomePreview : MonoBehaviour
         }
     }
 
-    void setHideOrShwoTempControllableObjects(bool bol, Transform[] transforms)
+    void setHideOrShwoTempControllableObjects(bool active, Transform[] transforms)
     {
         foreach (Transform temp in transforms)
         {
-            temp.gameObject.SetActive(bol);
+            temp.gameObject.SetActive(active);
         }
     }
     /// <summary>
@@ -557,9 +557,7 @@ public class HomePreview : MonoBehaviour
         int polygonPoint, uvPoint;
 
 
-        string text = TexCoordinatesFile.text;
-
-        string[] lines = text.Split(new string[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = TexCoordinatesFile.text.Split(new string[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 
         foreach (string line in lines)
         {
@@ -846,27 +844,27 @@ public class HomePreview : MonoBehaviour
         _deviceOrientation = HomeNative._getDeviceDirection();
         if (_deviceOrientation == 0)
         {
-            unknown = DeviceOrientation.Portrait;
+            newDeviceOrientation = DeviceOrientation.Portrait;
         }
         else if (_deviceOrientation == 90)
         {
-            unknown = DeviceOrientation.LandscapeRight;
+            newDeviceOrientation = DeviceOrientation.LandscapeRight;
         }
         else if (_deviceOrientation == 270)
         {
-            unknown = DeviceOrientation.LandscapeLeft;
+            newDeviceOrientation = DeviceOrientation.LandscapeLeft;
         }
         else
         {
-            unknown = DeviceOrientation.PortraitUpsideDown;
+            newDeviceOrientation = DeviceOrientation.PortraitUpsideDown;
         }
-        if (unknown != currentDeviceOrientation)
+        if (newDeviceOrientation != currentDeviceOrientation)
         {
-            currentDeviceOrientation = unknown;
+            currentDeviceOrientation = newDeviceOrientation;
             SetLensRotation(_deviceOrientation);
         }
 
-        currentDeviceOrientation = unknown;
+        currentDeviceOrientation = newDeviceOrientation;
         
     }
     
@@ -882,8 +880,8 @@ public class HomePreview : MonoBehaviour
             {
                 if (Input.gyro.gravity.x > 0f)
                 {
-                    unknown = DeviceOrientation.LandscapeRight;
-                    if (unknown != currentDeviceOrientation)
+                    newDeviceOrientation = DeviceOrientation.LandscapeRight;
+                    if (newDeviceOrientation != currentDeviceOrientation)
                     {
                         _deviceOrientation = 90;
                     }
@@ -891,8 +889,8 @@ public class HomePreview : MonoBehaviour
                 }
                 else
                 {
-                    unknown = DeviceOrientation.LandscapeLeft;
-                    if (unknown != currentDeviceOrientation)
+                    newDeviceOrientation = DeviceOrientation.LandscapeLeft;
+                    if (newDeviceOrientation != currentDeviceOrientation)
                     {
                         _deviceOrientation = -90;
                     }
@@ -901,8 +899,8 @@ public class HomePreview : MonoBehaviour
             }
             else if (Input.gyro.gravity.y > 0f)
             {
-                unknown = DeviceOrientation.PortraitUpsideDown;
-                if (unknown != currentDeviceOrientation)
+                newDeviceOrientation = DeviceOrientation.PortraitUpsideDown;
+                if (newDeviceOrientation != currentDeviceOrientation)
                 {
                     _deviceOrientation = 180;
                 }
@@ -910,14 +908,14 @@ public class HomePreview : MonoBehaviour
             }
             else
             {
-                unknown = DeviceOrientation.Portrait;
-                if(unknown != currentDeviceOrientation)
+                newDeviceOrientation = DeviceOrientation.Portrait;
+                if(newDeviceOrientation != currentDeviceOrientation)
                 {
                     _deviceOrientation = 0;
                 } 
                 Debug.Log("BBBBB==currentDeviceOrientation");
             }
-            currentDeviceOrientation = unknown;
+            currentDeviceOrientation = newDeviceOrientation;
         }
     }
 

@@ -61,8 +61,7 @@ public class InitAssembleCharacter : MonoBehaviour
         {
             string skinvalue = characterDictionary[skinkey];
             Debug.LogError("AssetType.skincolor == " + skinvalue);
-            Color myCurrentSkinColor = Help.StringTOColol(skinvalue);
-            Singleton.GetInstance().mMySkinColor = myCurrentSkinColor;
+            Singleton.GetInstance().mMySkinColor = Help.StringTOColol(skinvalue);
         }
         else
         {

@@ -46,8 +46,7 @@ public class OtherInitAssembleCharacter : MonoBehaviour
         {
             string skinvalue = characterDictionary[skinkey];
             Debug.LogError("StartAssembleJalnetroSlam.skincolor == " + skinvalue);
-            Color myCurrentSkinColor = Help.StringTOColol(skinvalue);
-            Singleton.GetInstance().mOtherSkinColor = myCurrentSkinColor;
+            Singleton.GetInstance().mOtherSkinColor = Help.StringTOColol(skinvalue);
         }
         else
         {

@@ -51,11 +51,11 @@ public class VersionCheck : MonoBehaviour
         {
             Debug.Log(RequestFailDic[JalneTroInterface.ERRORMESSAGE]);
 
-            JsonData CatalogdataJD = (JsonData)RequestFailDic[JalneTroInterface.ERRORMESSAGE];
+            JsonData errorMessageJD = (JsonData)RequestFailDic[JalneTroInterface.ERRORMESSAGE];
 
-            if (CatalogdataJD != null)
+            if (errorMessageJD != null)
             {
-                string msg = CatalogdataJD.ToString();
+                string msg = errorMessageJD.ToString();
 
                 Debug.Log("ERRORMESSAGE==" + msg);
             }
