@@ -68,8 +68,7 @@ namespace Example
             canvas.AddComponent<Canvas>();
             RawImage square = Art.Child(canvas.transform, "Movie1_1").AddComponent<RawImage>();
             RawImage tall = Art.Child(canvas.transform, "Movie16_9").AddComponent<RawImage>();
-            GameObject cameraObject = Art.Child(root.transform, "MovieCamera");
-            Camera camera = cameraObject.AddComponent<Camera>();
+            Camera camera = Art.Child(root.transform, "MovieCamera").AddComponent<Camera>();
             camera.clearFlags = CameraClearFlags.SolidColor;
             camera.backgroundColor = Color.white;
 

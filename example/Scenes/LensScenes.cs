@@ -72,8 +72,7 @@ namespace Example
 
         private static GameObject Sprite(GameObject go, string name)
         {
-            Texture2D texture = Art.Texture(name);
-            Sprite sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            Sprite sprite = UnityEngine.Sprite.Create(Art.Texture(name), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
             sprite.name = name;
             go.AddComponent<SpriteRenderer>().sprite = sprite;
             return go;

@@ -90,8 +90,7 @@ namespace UnityEngine
                 if (!mb.mStarted && Runs(mb))
                 {
                     mb.mStarted = true;
-                    object r = Message(mb, "Start");
-                    if (r is IEnumerator e) StartCoroutine(mb, e);
+                    if (Message(mb, "Start") is IEnumerator e) StartCoroutine(mb, e);
                 }
             }
             Broadcast("FixedUpdate");

@@ -247,8 +247,7 @@ namespace UnityEngine
                         image[x, y] = new Rgba32(c.r, c.g, c.b, c.a);
                     }
                 }
-                var colorType = mFormat == TextureFormat.RGB24 ? PngColorType.Rgb : PngColorType.RgbWithAlpha;
-                image.SaveAsPng(stream, new PngEncoder { ColorType = colorType });
+                image.SaveAsPng(stream, new PngEncoder { ColorType = mFormat == TextureFormat.RGB24 ? PngColorType.Rgb : PngColorType.RgbWithAlpha });
                 return stream.ToArray();
             }
         }

@@ -289,8 +289,8 @@ namespace Jalnetro.Tests
         }
 
         [Theory]
-        [InlineData(1125, 2436, RuntimePlatform.IPhonePlayer, true)]
-        [InlineData(1125, 2436, RuntimePlatform.Android, false)]
+        [InlineData(IPhoneXAdapter.SCREEN_WIDTH, IPhoneXAdapter.SCREEN_HEIGHT, RuntimePlatform.IPhonePlayer, true)]
+        [InlineData(IPhoneXAdapter.SCREEN_WIDTH, IPhoneXAdapter.SCREEN_HEIGHT, RuntimePlatform.Android, false)]
         [InlineData(1080, 1920, RuntimePlatform.IPhonePlayer, false)]
         public void IPhoneXLayoutOnlyOnAnIPhoneXScreen(int width, int height, RuntimePlatform platform, bool iPhoneX)
         {
