@@ -305,6 +305,26 @@ namespace Jalnetro.Tests
             NextWhileBusy("DoubleGifGenerator", "MargeDouble1_1GIFFromNative", "DoubleGifGenerator", "MargeDoubleGifFromNative", hug + "/share.gif");
         }
 
+        /// <summary>A focus loss that stops a double 1:1 render answers its caller empty, and the next requests render.</summary>
+        [Fact]
+        public void AFocusLossDuringADoubleRenderFreesBothGenerators()
+        {
+            string folder = Answer("gif_hug_001", "double");
+            Send("DoubleGifGenerator", "MargeDouble1_1GIFFromNative", mOtherJson);
+            Host.RunFrames(5);
+            Object.FindObjectOfType<DoubleMovieGenerator>().gameObject.SendMessage("OnApplicationFocus", false);
+            Assert.True(Until("_unityReloadData"));
+
+            Send("DoubleGifGenerator", "MargeDoubleGifFromNative", mOtherJson);
+            Assert.True(Until("_unityReloadData " + folder));
+            Send("DoubleGifGenerator", "MargeDouble1_1GIFFromNative", mOtherJson);
+            Assert.True(Until("_unityReloadData " + folder + "/share.gif"));
+            folder = Answer("gif_afraid_001", "out");
+            Send("GifGenerator", "MargeGifFromNative", "x");
+            Assert.True(Until("_unityReloadData " + folder));
+            Assert.DoesNotContain(mCalls, c => c.StartsWith("native: _margeGifFromNativeError"));
+        }
+
         /// <summary>Sends the second request while the first runs: it is refused with one error, and the first reports its result.</summary>
         private void NextWhileBusy(string first, string firstMethod, string second, string secondMethod, string result)
         {

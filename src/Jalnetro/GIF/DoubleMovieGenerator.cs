@@ -94,12 +94,6 @@ namespace Jalnetro.GIF
 
         private bool mBMakeMP4Now = false;
 
-        // Use this for initialization
-        void Start()
-        {
-            mBMakeMP4Now = false;
-        }
-
         public void StopRecording()
         {
             Help.DebugLog("Stop recording...");
@@ -638,7 +632,13 @@ namespace Jalnetro.GIF
         {
             if (!focus)
             {
+                // A render stopped before its recording started saves no file, so its caller is told here that it ended.
+                bool bEndsUnanswered = mBMakeMP4Now && !mBStartRecordingVideoNow;
                 StopMP4Recording();
+                if (bEndsUnanswered && mRenderMP4Result != null)
+                {
+                    mRenderMP4Result(string.Empty);
+                }
             }
         }
 
